@@ -1,0 +1,12 @@
+namespace Fiber.ControllerRaw
+{
+    // Base синхронизация между Моделью объекта и сырым конфигом
+    public interface ISync
+    {
+        /// <summary>
+        /// Reads raw configuration bytes into the model objects; PutBlock writes the other way.
+        /// </summary>
+        void GetBlock();
+        void PutBlock();
+    }
+}

@@ -1,0 +1,24 @@
+using System.Windows;
+using Fiber.View.PositionDBDataSetTableAdapters;
+using Fiber.Model;
+using System.Windows.Controls;
+using Fiber.ViewModel;
+using Fiber.ViewModel.Base;
+
+namespace Fiber.View
+{
+    /// <summary>
+    /// Логика взаимодействия для Journals.xaml
+    /// </summary>
+    public partial class Journals : Window
+    {
+        public Journals()
+        {
+            InitializeComponent();
+            // Each window gets its own view model, so its state is not shared between journal
+            // windows.
+            JournalsViewModel tempJViewModel = new JournalsViewModel();
+            DataContext = tempJViewModel;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using Fiber.Service;
+using Fiber.ModelRaw;
+using Fiber.ViewModel;
+
+namespace Fiber.View
+{
+    /// <summary>
+    /// Логика взаимодействия для OutStateControl.xaml
+    /// </summary>
+    public partial class OutStateControl : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML; this control has no other code-behind logic.
+        /// </summary>
+        public OutStateControl()
+        {
+            InitializeComponent();           
+        }
+    }
+}
