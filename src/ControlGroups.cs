@@ -17,6 +17,7 @@ namespace Fiber
 		access_gr ,
 		error_gr ,
 		exp_modul_gr ,
-		wifi_modul_gr
+		wifi_modul_gr,
+		all_groups = 0x0F // маска группы в group_typepack
 	}
 }

@@ -58,5 +58,19 @@ enum ControlProtoError : int
 		c_err_specif_wifi = 0xea,
 		[Description("Статус исполнения команды управления")]
 		c_err_specif_techno = 0xeb,
+		[Description("Программирование пользователей заблокировано")]
+		c_err_user_prog_lock = 0xe9,
+		[Description("Программирование пользователей не начато")]
+		c_err_user_prog_not_started = 0xe8,
+		[Description("Неверный новый пароль")]
+		c_err_wrong_new_password = 0xe7,
+		[Description("Недостаточный уровень пользователя")]
+		c_err_wrong_level_user = 0xe6,
+		[Description("Неверный пароль")]
+		c_err_wrong_password = 0xe5,
+		[Description("Неверный логин")]
+		c_err_wrong_login = 0xe4,
+		[Description("Неверный адрес или число секторов")]
+		c_err_wrong_adr_or_count_sectors = 0xe3,
 }
 }

@@ -1,6 +1,5 @@
 using Fiber.Model;
 using Fiber.Service;
-using Fiber.Service.Dispenser;
 using Fiber.ModelRaw;
 using Fiber.ViewModel;
 

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Fiber.Model;
 using Fiber.Service;
-using Fiber.Service.Dispenser;
 using Fiber.ModelRaw;
 
 namespace Fiber.ControllerRaw

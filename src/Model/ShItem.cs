@@ -64,7 +64,7 @@ namespace Fiber.Model
             }
         }
         /// <summary>
-        /// A loop is two-channel only for the "Children" pre-type of a techno or guard loop; every
+        /// A loop is two-channel only for the doubled pre-type of a techno or guard loop; every
         /// other combination counts as one channel. The value is derived and has no setter, so
         /// change ShTypeInd or ShPreTypeInd instead.
         /// </summary>
@@ -74,12 +74,12 @@ namespace Fiber.Model
             {
                 if((LoopType)ShTypeInd == LoopType.LoopTechno)
                 {
-                    if(ShPreTypeInd == (int)LoopPreTypeTechno.Children) //'Дети'
+                    if(ShPreTypeInd == (int)LoopPreTypeTeh.LoopTechnoDoubl) // с удвоением
                         return 2;
                 }
                 if((LoopType)ShTypeInd == LoopType.LoopGuard)
                 {
-                    if(ShPreTypeInd == (int)LoopPreTypeGurard.Children) //'Дети'
+                    if(ShPreTypeInd == (int)LoopPreTypeDoubl.LoopGuardDoubl) // с удвоением
                         return 2;
                 }
 

@@ -175,16 +175,12 @@ namespace Fiber.Model
         {
             get
             {
-                // Commands are hidden only for NotUse and Unknown; any other index, including
-                // values outside the enum, shows them.
+                // Commands are hidden only when no wireless system is used; any other index,
+                // including values outside the enum, shows them.
                 switch ((WirelessType)manufactInd)
                 {
-                    case WirelessType.NotUse:
-                    case WirelessType.Unknown:
+                    case WirelessType.None:
                         return Visibility.Hidden;
-                    case WirelessType.Rops:
-                    case WirelessType.Rtd:
-                        return Visibility.Visible;
                     default:
                         return Visibility.Visible;
                 }

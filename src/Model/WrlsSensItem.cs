@@ -33,14 +33,14 @@ namespace Fiber.Model
         {
             get
             {
-                return(SensCategory != (byte)WrlsSensCategory.wscRTR);
+                return(SensCategory != (byte)ModelRaw.SensCategory.ws_sys);
             }
         }
         public string IsRetr
         {
             get
             {
-                return (SensCategory == (byte)WrlsSensCategory.wscRTR) ? " р" : "";
+                return (SensCategory == (byte)ModelRaw.SensCategory.ws_sys) ? " р" : "";
             }
         }
         private byte numChanals;

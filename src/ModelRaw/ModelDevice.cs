@@ -466,6 +466,8 @@ namespace Fiber.ModelRaw
         cth_dev_out_error_8 = 0x8E,
         [System.ComponentModel.Description("Флаг 'Нет связи с модулем'")]
         cth_exchange_error_fl = 0x8F,
+        [System.ComponentModel.Description("Нет")]
+        cth_none = 0xFF,
     }
 
     #endregion

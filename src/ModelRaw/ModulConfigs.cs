@@ -522,6 +522,7 @@ namespace Fiber.ModelRaw
     /// <summary>
     /// Статус состояния контроллера
     /// </summary>  
+    [Serializable, StructLayout(LayoutKind.Sequential, Pack = 1)]
     public class ModTechnoState
     {
         public byte modul_stat_byte;//статус состояния :)

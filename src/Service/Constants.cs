@@ -738,7 +738,7 @@ namespace Fiber.Service
     }
     
     /// <summary>
-    /// Values are implicit, from 0 (OP4) to 6 (OP4Compact). The trailing comments describe each
+    /// Values are implicit, from 0 (OP4) to 8 (Pult4). The trailing comments describe each
     /// model's outputs or role.
     /// </summary>
     public enum ModuleType : byte
@@ -750,6 +750,8 @@ namespace Fiber.Service
         [Description("OП-4-Ext")] OP4Ext,     // расширитель портов
         [Description("OП-4-Ethernet")] OP4Eth,     // GSM, Ethernet
         [Description("OП-4-Compact")] OP4Compact,  // 2 выхода
+        [Description("Пульт-8")] Pult8,
+        [Description("Пульт-4")] Pult4,
     }
 
     /// <summary>

@@ -585,7 +585,7 @@ namespace Fiber.Service
                 //проверяем только активных
                 if (!item.Active) { continue; }
                 //проверяем наличие Администратора
-                if (item.LevelKBInd == (int)LevelKB.Administrator ) HasAdmin = false;
+                if (item.LevelKBInd == (int)LevelAccessView.Admin ) HasAdmin = false;
                 //проверяем допуск к неактивным разделам
                 if (!PartCollection[item.Part - 1].Active)
                 {

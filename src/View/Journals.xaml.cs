@@ -1,10 +1,7 @@
 using System.Windows;
-using Fiber.View.PositionDBDataSetTableAdapters;
 using Fiber.Model;
 using System.Windows.Controls;
 using Fiber.ViewModel;
-using Fiber.ViewModel.Base;
-
 namespace Fiber.View
 {
     /// <summary>

@@ -15,13 +15,13 @@ namespace Fiber.View
     {
         private ObservableCollection<ModStatusGridItem> gridItems;
 
-        private readonly ModState modState;
+        private readonly ModTechnoState modState;
 
         /// <summary>
         /// The window only stores the state here; the flags and grid are filled in Window_Loaded,
         /// after the named controls exist.
         /// </summary>
-        public ModStatus(ModState modState)
+        public ModStatus(ModTechnoState modState)
         {
             this.modState = modState;
             InitializeComponent();

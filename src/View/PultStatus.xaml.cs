@@ -11,9 +11,9 @@ namespace Fiber.View
     /// </summary>
     public partial class PultStatus
     {
-        private readonly PultState pultState;
+        private readonly ModTechnoState pultState;
 
-        public PultStatus(PultState pultState)
+        public PultStatus(ModTechnoState pultState)
         {
             this.pultState = pultState;
             InitializeComponent();

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Fiber.ViewModel.Configurator;
 using Fiber.ViewModel;
-using Fiber.ViewModel.Base;
 using System.Windows.Input;
 
 namespace Fiber.View

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Fiber.ViewModel.Configurator;
 using Fiber.Properties;
 using Fiber.ViewModel;
-using Fiber.View.ConfiguratorDataSetTableAdapters;
 using Fiber.Model;
 using Microsoft.Win32;
 

@@ -4,11 +4,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Fiber.Model;
-using Fiber.Model.SerialDecorator;
-using Fiber.Model.Spy;
+using static Fiber.Model.Spy;
 using Fiber.ModelRaw;
 using Fiber.Service;
-using Fiber.Service.Connector;
 using Fiber.View;
 using Microsoft;
 using Microsoft.Runtime.CompilerServices;
@@ -78,7 +76,7 @@ namespace Fiber.ViewModel
                 if (!await PollingParser(() =>
                 proto.TechDevices(CTechnoExctModRdType.com_tech_rd_stat_e_modul, 0))) return;
 
-                new OpenWindow<ModStatus>().Replace(Serializer.FromRaw<ModState>(Conf.data));
+                new OpenWindow<ModStatus>().Replace(Serializer.FromRaw<ModTechnoState>(Conf.data));
             }
             catch (Exception ex)
             {
@@ -136,7 +134,7 @@ namespace Fiber.ViewModel
                 if (!await PollingParser(() =>
                 proto.TechDevices(CTechnoExctModRdType.com_tech_rd_techno_l_pult, (byte)indexDevice))) return;
 
-                new OpenWindow<PultStatus>().Replace(Serializer.FromRaw<PultState>(Conf.data));
+                new OpenWindow<PultStatus>().Replace(Serializer.FromRaw<ModTechnoState>(Conf.data));
             }
             catch (Exception ex)
             {

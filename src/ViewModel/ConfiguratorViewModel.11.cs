@@ -6,13 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Microsoft.Win32;
-using static Fiber.Model.PowerSupply;
 using Fiber.Service;
-using Fiber.View.General;
 using Fiber.ModelRaw;
 using Fiber.Model;
 using Fiber.View;
-using static Fiber.ViewModel.ProtoFire;
 using System.Windows.Threading;
 
 namespace Fiber.ViewModel
@@ -39,7 +36,7 @@ namespace Fiber.ViewModel
             // PollingParser repeats the same request until the answer is parsed, and only on
             // success does Conf.data hold the module state to deserialize.
             if (await PollingParser(() => proto.ModulReadWorkspace((byte)nmb)))
-                new OpenWindow<ModStatus>().Replace(Serializer.FromRaw<ModState>(Conf.data));
+                new OpenWindow<ModStatus>().Replace(Serializer.FromRaw<ModTechnoState>(Conf.data));
         }
 
         #endregion ESF: Чтение конфигурации модулей расширения

@@ -1,11 +1,6 @@
 #region using
-
-using Fiber.Collections;
-using Fiber.Controller;
-using Fiber.ControllerHub;
 using Fiber.ControllerRaw;
 using Fiber.Model;
-using Fiber.ModelHub;
 using Fiber.ModelRaw;
 using Fiber.Service;
 using Fiber.View;

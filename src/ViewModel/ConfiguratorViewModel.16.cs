@@ -1,14 +1,9 @@
 using Fiber.ControllerRaw;
 using Fiber.Model;
 using Fiber.ModelRaw;
-using Fiber.ModelView;
 using Fiber.Service;
-using Fiber.Service.Serial;
-using Fiber.Updater;
 using Fiber.View;
-using Fiber.View.Configurator;
 using Fiber.View.WrlsDialog;
-using Fiber.ViewModel.Command;
 using Microsoft.Win32;
 using System;
 using System.Linq;

@@ -5,14 +5,11 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using Fiber.Controller;
-using Fiber.Controller.RestoreFactory;
 using Fiber.ControllerRaw;
 using Fiber.Model;
 using Fiber.Properties;
 using Fiber.Service;
 using Fiber.View;
-using Fiber.PresentationControllerPart;
 using System.Windows.Controls;
 
 namespace Fiber.ViewModel

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Data;
 using Fiber.View;
 using System.Windows.Controls;
-using Port = Fiber.Model.Port;
 using Fiber.Properties;
 
 namespace Fiber.ViewModel

@@ -1,5 +1,4 @@
 using Xceed.Wpf.Toolkit;
-using Fiber.Controller;
 using Fiber.ControllerRaw;
 using Fiber.Service;
 using Fiber.Model;

@@ -13,7 +13,7 @@ using Fiber.ModelRaw;
 using Fiber.Properties;
 using Fiber.Service;
 using Fiber.View;
-using Fiber.Model.Spy;
+using static Fiber.Model.Spy;
 
 namespace Fiber.ViewModel
 {

@@ -685,7 +685,7 @@ namespace Fiber.ViewModel
         {
             // The time zone value is read only when the current header is a log-group answer to
             // com_get_time_zone. Any other reply gives null, and the caller then stops.
-            if ((Conf.Header.group_typepack >> 4) == (byte)GroupType.msg_answer)
+            if ((Conf.Header.group_typepack >> 4) == (byte)CGroupTypePack.response_grt)
             {
                 if ((ControlGroups)(Conf.Header.group_typepack & (byte)ControlGroups.all_groups) == ControlGroups.log_gr)
                 {
@@ -735,7 +735,7 @@ namespace Fiber.ViewModel
                 if (isOpen)
                 {
                     ushort offset;
-                    if ((Conf.Header.group_typepack >> 4) == (byte)GroupType.msg_answer)
+                    if ((Conf.Header.group_typepack >> 4) == (byte)CGroupTypePack.response_grt)
                     {
                         ControlGroups ctrl_group = (ControlGroups)(Conf.Header.group_typepack & (byte)ControlGroups.all_groups);
                         if (ctrl_group == ControlGroups.log_gr)
@@ -743,7 +743,7 @@ namespace Fiber.ViewModel
                             CLogComm log_command = (CLogComm)Conf.Header.command;
                             switch (log_command)
                             {
-                                case CLogComm.com_open:
+                                case CLogComm.com_rd_log_open:
                                     // The reply to open starts with a 16-bit count or last index.
                                     // Reading starts at most 100 records before it. Example: 350
                                     // gives an offset of 250.
@@ -822,7 +822,7 @@ namespace Fiber.ViewModel
                 bool isOpen = await System.Threading.Tasks.Task.Factory.StartNew(() => proto.JournalOpen(JType));
                 if (isOpen)
                 {
-                    if ((Conf.Header.group_typepack >> 4) == (byte)GroupType.msg_answer)
+                    if ((Conf.Header.group_typepack >> 4) == (byte)CGroupTypePack.response_grt)
                     {
                         ControlGroups ctrl_group = (ControlGroups)(Conf.Header.group_typepack & (byte)ControlGroups.all_groups);
                         if (ctrl_group == ControlGroups.log_gr)
@@ -830,7 +830,7 @@ namespace Fiber.ViewModel
                             CLogComm log_command = (CLogComm)Conf.Header.command;
                             switch (log_command)
                             {
-                                case CLogComm.com_open:
+                                case CLogComm.com_rd_log_open:
                                     // Here the first word of the open reply is used as the number
                                     // of records to read in full.
                                     ushort numberRecords = BitConverter.ToUInt16(Conf.data, 0);

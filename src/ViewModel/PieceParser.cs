@@ -15,7 +15,6 @@ using ToastNotifications.Position;
 using ToastNotifications.Messages;
 using Microsoft.Win32;
 using System.ComponentModel;
-using Fiber.ModelDb;
 using Fiber.ModelRaw;
 using Fiber.Service;
 using System.Windows.Data;
