@@ -49,8 +49,8 @@ namespace Fiber.ModelRaw
     }
 
     /// <summary>
-    /// The 1006-byte SizeConst equals 503 ushorts of 2 bytes each; both numbers must change
-    /// together.
+    /// SizeConst counts elements: 503 ushorts, 1006 bytes, so that the page is 1032 bytes; the
+    /// attribute and the array length must change together.
     /// </summary>
     [Serializable, StructLayout(LayoutKind.Sequential, Pack = 1)]
     public class BskFirstPage
@@ -64,7 +64,7 @@ namespace Fiber.ModelRaw
         public DevHardVersion HardwareVersion;
         public ushort HardListLength;
         public ushort SoftListLength;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1006)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 503)]
         public ushort[] VersionsList = new ushort[503];
     }
 
