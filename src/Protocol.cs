@@ -789,6 +789,11 @@ namespace Fiber
             return isOK;
         }
 
+        public bool ModulReadWorkspace(byte nmb) // Команда 31.1 - считать состояние модуля расширения.
+        {
+            return TechDevices(CTechnoExctModRdType.com_tech_rd_stat_e_modul, nmb);
+        }
+
         public bool ModulReadStatusInfo(byte nmb) // Команда 31.0 - очитать текущую информацию о параметрах модуля.
         { 
             return TechDevices(CTechnoExctModRdType.com_tech_rd_techno_param_modul, nmb);
@@ -1139,7 +1144,7 @@ namespace Fiber
             return isOK ? 1 : 0;
         }
 
-        public bool ReadCurrentSheet(Blocks block, byte sheet)
+        public bool ReadCurrentSheet(Blocks block, byte sheet = 0)
         {
             if (!CheckConnReady()) return false;
             switch (block)

@@ -79,4 +79,10 @@ namespace Fiber.ModelRaw
         public ushort volt_gsm_modul;
         public ushort volt_3_3_intern;
     }
+
+    /// <summary>Технологическое состояние модуля ОП-16Л (поля не разбираются)</summary>
+    [Serializable, StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public class ModTechOP16L
+    {
+    }
 }

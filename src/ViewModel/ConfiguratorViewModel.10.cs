@@ -187,7 +187,7 @@ namespace Fiber.ViewModel
 
             // Parsed only after PollingParser reports success, so Conf.data holds the panel
             // identifier reply.
-            var temp = Serializer.FromRaw<DevIdentif>(Conf.data);
+            var temp = Serializer.FromRaw<ALLidentificators>(Conf.data);
             PieceParser.InfoPult();
         }
 

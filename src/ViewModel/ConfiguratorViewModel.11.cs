@@ -112,7 +112,7 @@ namespace Fiber.ViewModel
                     Debug.WriteLine("*** МОДУЛЬ ДОБАВЛЕН *** ");
                     // A newly registered module changes the whole configuration, so everything is
                     // read again rather than patching one list.
-                    ReadAllConfig();
+                    LoadConfiguration();
                 }                
             }
         }

@@ -165,7 +165,7 @@ namespace Fiber.ViewModel
                 // before a master is added, so nothing points at sensors of the old system.
                 Wireless.WrlsIsCreated = true;
 
-                spy.TurnOffBlockItemFromZero(SelectedBlock);
+                spy.TurnOffBlock(SelectedBlock);
                 new Cleaner().CleanSensors(UserCollection, ZoneCollection, OutCollection);
 
                 WriteSync();
@@ -177,7 +177,7 @@ namespace Fiber.ViewModel
 
                 // Runs whether or not a master was added, because the manufacturer code set in
                 // WrlsAddMaster must reach the controller.
-                WriteSmartConfguration(false);
+                WriteConfiguration(false);
             }
         }
 
@@ -343,7 +343,7 @@ namespace Fiber.ViewModel
                 {
                     BusyFrame = true;
                     BusyFrameContent = "Создание беспроводной сети...";
-                    BusyFrameSmallContent = R.S("OperationWaitCompletion");
+                    BusyFrameSmallContent = "Пожалуйста, дождитесь завершения операции.";
                     if (await PollingParser(() => proto.WrlsCommandLadogaRKType(WirelessType.LadogaRKI, CommandLadogaRK.add_brshs, rnd, brshs, 0x00, null)))
                     {
                         new ControllerRaw.ResetConfRaw().ResetRawBlock(Blocks.Sens);

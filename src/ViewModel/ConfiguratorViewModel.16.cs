@@ -109,7 +109,7 @@ namespace Fiber.ViewModel
                 // References to the removed station are cleared from users, zones and outputs, and
                 // the configuration is saved. This happens even if the reread above fails.
                 new Cleaner().RemoveBrshs(brshs.Value, UserCollection, ZoneCollection, OutCollection);
-                WriteSmartConfguration(false);
+                WriteConfiguration(false);
             }
             else
             {
@@ -178,7 +178,7 @@ namespace Fiber.ViewModel
                     BusyFrame = true; BusyFrameContent = "Отправка команды..."; BusyFrameSmallContent = "";
                     if (await PollingParser(() => proto.WrlsCommandLadogaRKType(manufact,
                     ModelRaw.CommandLadogaRK.set_net_param_brshs, rnd, (byte)brshs, 0, null)))
-                        MasterPropertiesLadogaRK();
+                        ReadWrlsMasterNetParamAsync();
                 }
             }
         }

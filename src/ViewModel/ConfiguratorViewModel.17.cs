@@ -122,7 +122,7 @@ namespace Fiber.ViewModel
                     // FirstOrDefault yields 0 when the reported type is not a defined
                     // SensTypeAstraM value, so unknown types show the description of value 0.
                     Wireless.SelectedWrlsSens.SensType = ((SensTypeAstraM)sensTypeAstraM.Where(a => a == Conf.RegSensResAstraM.sensor_type).FirstOrDefault()).Description();
-                    new ControllerRaw.WrlsSensSync().Put(Wireless.SelectedWrlsSens);
+                    new ControllerRaw.WrlsSensSync(Wireless.WrlsSensCollection, Wireless.RetranslatorCollection).Put(Wireless.SelectedWrlsSens);
                     string currentSensName = "";
                     if (Wireless != null)
                         currentSensName = Wireless.SelectedWrlsSens.TitleInd;
@@ -203,7 +203,7 @@ namespace Fiber.ViewModel
                             // An unknown LadogaRK type falls back to the description of enum value
                             // 0.
                             Wireless.SelectedWrlsSens.SensType = ((SensTypeLadogaRK)sensTypeLadogaRK.Where(a => a == Conf.RegSensResLadogaRK.sensor_type).FirstOrDefault()).Description();
-                            new ControllerRaw.WrlsSensSync().Put(Wireless.SelectedWrlsSens);
+                            new ControllerRaw.WrlsSensSync(Wireless.WrlsSensCollection, Wireless.RetranslatorCollection).Put(Wireless.SelectedWrlsSens);
                             string currentSensName = "";
                             if (Wireless != null)
                                 currentSensName = Wireless.SelectedWrlsSens.TitleInd;

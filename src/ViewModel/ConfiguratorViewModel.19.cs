@@ -12,8 +12,6 @@ namespace Fiber.ViewModel
 {
     public partial class ConfiguratorViewModel : INPC
     {
-        CancellationTokenSource cancellToken;
-        byte rnd;
 
         private async void Time(byte com)
         {
@@ -122,7 +120,7 @@ namespace Fiber.ViewModel
                     // On failure the old sensor is still removed from users, zones and outputs,
                     // and the configuration is written, as the dialog warns.
                     new Cleaner().RemoveSensor(id.ToString(), UserCollection, ZoneCollection, OutCollection);
-                    WriteSmartConfguration(false);
+                    WriteConfiguration(false);
                     Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(() =>
                     {
                         ShowMsg("Замена датчика не удалась. Датчик удален из конфигурации!", NotifierType.Warning);

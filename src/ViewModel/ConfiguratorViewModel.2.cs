@@ -10,6 +10,7 @@ using Fiber.Model;
 using Fiber.Properties;
 using Fiber.Service;
 using Fiber.View;
+using Fiber.View.ConfiguratorControls.Zone;
 using System.Windows.Controls;
 
 namespace Fiber.ViewModel

@@ -92,8 +92,8 @@ namespace Fiber.ViewModel
             // otherwise the model stays as built and nothing is read from the panel.
             SetDev(Constants.intToDeviceType(Conf.Info.code_device));
 
-            if (CurrentDevice.CurCon != Channel.NoChannel)
-                ReadAllConfig();
+            if (CurrentDevice.CurCon != ConnectType.NoConnect)
+                LoadConfiguration();
 
             // The update check reports through Check_UpdAvailable, which shows a toast; clicking
             // it opens the update window.
@@ -509,94 +509,94 @@ namespace Fiber.ViewModel
 
         public Command PultInf
         {
-            get { return pultInf ?? (pultInf = new Command(obj => PultInformation(), true)); }
+            get { return pultInf ?? (pultInf = new Command(obj => ReadPultIdent(), true)); }
         }
 
         public Command PultStat
         {
-            get { return pultStat ?? (pultStat = new Command(obj => PultStatus(), true)); }
+            get { return pultStat ?? (pultStat = new Command(obj => TechnoDevicesPult(), true)); }
         }
 
         public Command PultTechInf
         {
-            get { return pultTechInf ?? (pultTechInf = new Command(obj => PultTechInformation(), true)); }
+            get { return pultTechInf ?? (pultTechInf = new Command(obj => TechnoDevicesSh(), true)); }
         }
 
         public Command ModAdd
         {
-            get { return modAdd ?? (modAdd = new Command(obj => AddModul(), true)); }
+            get { return modAdd ?? (modAdd = new Command(obj => NewModule(), true)); }
         }
 
         public Command ModReplace
         {
-            get { return modReplace ?? (modReplace = new Command(obj => ReplaceModul(), true)); }
+            get { return modReplace ?? (modReplace = new Command(obj => ReplaceModule(), true)); }
         }
 
         public Command ModRemove
         {
-            get { return modRemove ?? (modRemove = new Command(RemoveModul, true)); }
+            get { return modRemove ?? (modRemove = new Command(RemoveModule, true)); }
         }
 
         public Command ModInf
         {
-            get { return modInf ?? (modInf = new Command(obj => ModInformation(), true)); }
+            get { return modInf ?? (modInf = new Command(obj => ReadPultIdent(), true)); }
         }
 
         public Command MainModInf
         {
-            get { return mainModInf ?? (mainModInf = new Command(obj => MainModInformation(), true)); }
+            get { return mainModInf ?? (mainModInf = new Command(obj => CheckConnection(), true)); }
         }
 
         public Command ModStat
         {
-            get { return modStat ?? (modStat = new Command(obj => ModStatus(), true)); }
+            get { return modStat ?? (modStat = new Command(obj => ReadExpModCfg(obj), true)); }
         }
 
         public Command MainModStat
         {
-            get { return mainmodStat ?? (mainmodStat = new Command(obj => MainModStatus(), true)); }
+            get { return mainmodStat ?? (mainmodStat = new Command(obj => TechnoDevices(), true)); }
         }
 
         public Command BatStat
         {
-            get { return batStat ?? (batStat = new Command(obj => BatteryStatus(), true)); }
+            get { return batStat ?? (batStat = new Command(obj => TestBattery(), true)); }
         }
 
         public Command ModStatusInf
         {
             // These status commands receive a nullable bool that tells whether they were triggered
             // by focus loss.
-            get { return modStatusInf ?? (modStatusInf = new Command(lostFocus => ModStatusInfo((bool?)lostFocus), true)); }
+            get { return modStatusInf ?? (modStatusInf = new Command(lostFocus => SetRefreshCommand((bool?)lostFocus), true)); }
         }
 
         public Command ModIdentify
         {
-            get { return modIdentify ?? (modIdentify = new Command(obj => ModulIdentify(), true)); }
+            get { return modIdentify ?? (modIdentify = new Command(ModulStartIdentify, true)); }
         }
 
         public Command ModMainTechInf
         {
-            get { return modMainTechInf ?? (modMainTechInf = new Command(lostFocus => MainModTech((bool?)lostFocus), true)); }
+            get { return modMainTechInf ?? (modMainTechInf = new Command(lostFocus => ModPolling((bool?)lostFocus), true)); }
         }
 
         public Command SwithToSim1
         {
-            get { return swithToSim1 ?? (swithToSim1 = new Command(obj => SwitchSim(0), true)); }
+            get { return swithToSim1 ?? (swithToSim1 = new Command(obj => SwitchSimCommand(0), true)); }
         }
 
         public Command SwithToSim2
         {
-            get { return swithToSim2 ?? (swithToSim2 = new Command(obj => SwitchSim(1), true)); }
+            get { return swithToSim2 ?? (swithToSim2 = new Command(obj => SwitchSimCommand(1), true)); }
         }
 
         public Command ChanalTestFirst
         {
-            get { return chanalTestFirst ?? (chanalTestFirst = new Command(obj => ChanalTestSend(1), true)); }
+            get { return chanalTestFirst ?? (chanalTestFirst = new Command(obj => OnRunPollingCommand(1), true)); }
         }
 
         public Command ChanalTestSecond
         {
-            get { return chanalTestSecond ?? (chanalTestSecond = new Command(obj => ChanalTestSend(2), true)); }
+            get { return chanalTestSecond ?? (chanalTestSecond = new Command(obj => OnRunPollingCommand(2), true)); }
         }
 
         public Command StartWiFiConnect
@@ -616,27 +616,27 @@ namespace Fiber.ViewModel
 
         public Command GetWiFiList
         {
-            get { return getWiFiList ?? (getWiFiList = new Command(obj => GetWiFiListCmd(), true)); }
+            get { return getWiFiList ?? (getWiFiList = new Command(obj => LoadWiFiNetworks(), true)); }
         }
 
         public Command MSstat
         {
-            get { return msStat ?? (msStat = new Command(lostFocus => MSStatus((bool?)lostFocus), true)); }
+            get { return msStat ?? (msStat = new Command(lostFocus => PollingRefreshCommand((bool?)lostFocus), true)); }
         }
 
         public Command PartStat
         {
-            get { return partStat ?? (partStat = new Command(lostFocus => PartStatus((bool?)lostFocus), true)); }
+            get { return partStat ?? (partStat = new Command(lostFocus => GetPartState((bool?)lostFocus), true)); }
         }
 
         public Command LoopStat
         {
-            get { return loopStat ?? (loopStat = new Command(lostFocus => LoopStatus((bool?)lostFocus), true)); }
+            get { return loopStat ?? (loopStat = new Command(lostFocus => Input((bool?)lostFocus), true)); }
         }
 
         public Command WrlsStat
         {
-            get { return wrlsStat ?? (wrlsStat = new Command(lostFocus => WrlsStatus((bool?)lostFocus), true)); }
+            get { return wrlsStat ?? (wrlsStat = new Command(lostFocus => WrlsMasterSearcherPolling((bool?)lostFocus), true)); }
         }
 
         public Command WrlsStatGroup
@@ -650,102 +650,102 @@ namespace Fiber.ViewModel
         /// </summary>
         public Command LadogaArm
         {
-            get { return ladogaArm ?? (ladogaArm = new Command(n => SensArm(byte.Parse((string)n)), true)); }
+            get { return ladogaArm ?? (ladogaArm = new Command(n => Time(byte.Parse((string)n)), true)); }
         }
 
         public Command PartArm
         {
-            get { return partArm ?? (partArm = new Command(n => PartArming(byte.Parse((string)n)), true)); }
+            get { return partArm ?? (partArm = new Command(n => PartArmPartition_Execute(byte.Parse((string)n)), true)); }
         }
 
         public Command PartLock
         {
-            get { return partLock ?? (partLock = new Command(n => PartLocking(byte.Parse((string)n)), true)); }
+            get { return partLock ?? (partLock = new Command(n => PartLockPartition_Execute(byte.Parse((string)n)), true)); }
         }
 
         public Command PartUnlock
         {
-            get { return partUnlock ?? (partUnlock = new Command(n => PartUnlocking(byte.Parse((string)n)), true)); }
+            get { return partUnlock ?? (partUnlock = new Command(n => PartUnLockPartition_Execute(byte.Parse((string)n)), true)); }
         }
 
         public Command ObjLock
         {
-            get { return objLock ?? (objLock = new Command(obj => ObjectLock(), true)); }
+            get { return objLock ?? (objLock = new Command(PartLockObject_Execute, true)); }
         }
 
         public Command ObjUnlock
         {
-            get { return objUnlock ?? (objUnlock = new Command(obj => ObjectUnlock(), true)); }
+            get { return objUnlock ?? (objUnlock = new Command(PartUnLockObject_Execute, true)); }
         }
 
         public Command PartDisarm
         {
-            get { return partDisarm ?? (partDisarm = new Command(obj => PartDisarmed(), true)); }
+            get { return partDisarm ?? (partDisarm = new Command(PartDisarmPartition_Execute, true)); }
         }
 
         public Command PartClearAlarm
         {
-            get { return partClearAlarm ?? (partClearAlarm = new Command(obj => PartClearAlarmed(), true)); }
+            get { return partClearAlarm ?? (partClearAlarm = new Command(PartClearPartitionAlarms_Execute, true)); }
         }
 
         public Command PartClearFireAlarm
         {
-            get { return partClearFireAlarm ?? (partClearFireAlarm = new Command(obj => PartClearFireAlarmed(), true)); }
+            get { return partClearFireAlarm ?? (partClearFireAlarm = new Command(PartClearPartitionFireAlarms_Execute, true)); }
         }
 
         public Command PartClearTechAlarm
         {
-            get { return partClearTechAlarm ?? (partClearTechAlarm = new Command(obj => PartClearTechAlarmed(), true)); }
+            get { return partClearTechAlarm ?? (partClearTechAlarm = new Command(obj => ClearTechAlarms(), true)); }
         }
 
         public Command PartClearAllAlarm
         {
-            get { return partClearAllAlarm ?? (partClearAllAlarm = new Command(obj => PartClearAllAlarmed(), true)); }
+            get { return partClearAllAlarm ?? (partClearAllAlarm = new Command(obj => ClearAllPartitionAlarms(), true)); }
         }
 
         public Command ZoneExclude
         {
-            get { return zoneExclude ?? (zoneExclude = new Command(obj => ZoneExcluded(), true)); }
+            get { return zoneExclude ?? (zoneExclude = new Command(ZoneExcludeFromSecurityMonitoringCommand_Execute, true)); }
         }
 
         public Command ZoneInclude
         {
-            get { return zoneInclude ?? (zoneInclude = new Command(obj => ZoneIncluded(), true)); }
+            get { return zoneInclude ?? (zoneInclude = new Command(ZoneIcludeInSecurityMonitoringCommand_Execute, true)); }
         }
 
         public Command ZoneCancelAlert
         {
-            get { return zoneCancelAlert ?? (zoneCancelAlert = new Command(obj => ZoneCanceledAlert(), true)); }
+            get { return zoneCancelAlert ?? (zoneCancelAlert = new Command(ZoneCancelZoneAlert_Execute, true)); }
         }
 
         public Command ZoneStat
         {
-            get { return zoneStat ?? (zoneStat = new Command(lostFocus => ZoneStatus((bool?)lostFocus), true)); }
+            get { return zoneStat ?? (zoneStat = new Command(lostFocus => SelectedZone_State((bool?)lostFocus), true)); }
         }
 
         public Command OutTest
         {
-            get { return outTest ?? (outTest = new Command(OutTesting, true)); }
+            get { return outTest ?? (outTest = new Command(obj => IdkOutDefaultOn(), true)); }
         }
 
         public Command OutOn
         {
-            get { return outOn ?? (outOn = new Command(obj => OutOnOff(true), true)); }
+            get { return outOn ?? (outOn = new Command(obj => GetOutStatus(true), true)); }
         }
 
         public Command OutOff
         {
-            get { return outOff ?? (outOff = new Command(obj => OutOnOff(false), true)); }
+            get { return outOff ?? (outOff = new Command(obj => GetOutStatus(false), true)); }
         }
 
         public Command OutAllStat
         {
-            get { return outAllStat ?? (outAllStat = new Command(obj => OutAllStatus(), true)); }
+            get { return outAllStat ?? (outAllStat = new Command(obj => ShowOutStatusWindow(), true)); }
         }
 
         public Command OutStat
         {
-            get { return outStat ?? (outStat = new Command(lostFocus => OutStatus((bool?)lostFocus), true)); }
+            get { return outStat ?? (outStat = new Command(lostFocus => OutLoaded((bool?)lostFocus), true)); }
         }
 
         public Command About
@@ -770,17 +770,17 @@ namespace Fiber.ViewModel
 
         public Command WriteSmart
         {
-            get { return writeSmart ?? (writeSmart = new Command(obj => WriteSmartConfguration(true), true)); }
+            get { return writeSmart ?? (writeSmart = new Command(obj => WriteConfiguration(true), true)); }
         }
 
         public Command WriteSmartSilent
         {
-            get { return writeSmartSilent ?? (writeSmartSilent = new Command(obj => WriteSmartConfguration(false), true)); }
+            get { return writeSmartSilent ?? (writeSmartSilent = new Command(obj => WriteConfiguration(false), true)); }
         }
 
         public Command ReadAllConf
         {
-            get { return readAllConf ?? (readAllConf = new Command(obj => ReadAllConfig(), true)); }
+            get { return readAllConf ?? (readAllConf = new Command(obj => LoadConfiguration(), true)); }
         }
 
         public Command VerifyConf
@@ -807,12 +807,12 @@ namespace Fiber.ViewModel
         {
             // The parameter is unboxed as int, so the binding has to pass an int value, not a
             // string.
-            get { return wrlsCreate ?? (wrlsCreate = new Command(newSysType => WrlsCreateSystem((int)newSysType), true)); }
+            get { return wrlsCreate ?? (wrlsCreate = new Command(newSysType => SetWirelessClick((int)newSysType), true)); }
         }
 
         public Command WrlsMasterVersion
         {
-            get { return wrlsMasterVersion ?? (wrlsMasterVersion = new Command(obj => WrlsVersionMaster(), true)); }
+            get { return wrlsMasterVersion ?? (wrlsMasterVersion = new Command(obj => ReadCurrentModuleDescriptionAsync(0), true)); }
         }
 
         public Command EditMaster
@@ -827,22 +827,22 @@ namespace Fiber.ViewModel
 
         public Command WSaveNet
         {
-            get { return wSaveNet ?? (wSaveNet = new Command(obj => WrlsSaveNet(), true)); }
+            get { return wSaveNet ?? (wSaveNet = new Command(obj => RegistratorStart(), true)); }
         }
 
         public Command WGetNet
         {
-            get { return wGetNet ?? (wGetNet = new Command(obj => WrlsGetNet(), true)); }
+            get { return wGetNet ?? (wGetNet = new Command(obj => RegistratorDelAll(), true)); }
         }
 
         public Command WSetNet
         {
-            get { return wSetNet ?? (wSetNet = new Command(obj => WrlsSetNet(), true)); }
+            get { return wSetNet ?? (wSetNet = new Command(obj => RegistratorBackupSave(), true)); }
         }
 
         public Command WApplyNet
         {
-            get { return wApplyNet ?? (wApplyNet = new Command(obj => WrlsApplyNet(), true)); }
+            get { return wApplyNet ?? (wApplyNet = new Command(obj => RegistratorBackupLoad(), true)); }
         }
 
         public Command DelWrlsMaster
@@ -852,7 +852,7 @@ namespace Fiber.ViewModel
 
         public Command ReplaceSens
         {
-            get { return replaceSens ?? (replaceSens = new Command(obj => WrlsReplaceSens(), true)); }
+            get { return replaceSens ?? (replaceSens = new Command(obj => WrlsSensReplace(), true)); }
         }
 
         public Command Jump
@@ -877,7 +877,7 @@ namespace Fiber.ViewModel
 
         public Command AddKey
         {
-            get { return addKey ?? (addKey = new Command(obj => AddKeyTM(), true)); }
+            get { return addKey ?? (addKey = new Command(obj => AddNewKey(), true)); }
         }
 
         public Command AddPassword

@@ -20,11 +20,11 @@ namespace Fiber.ViewModel
         public Command OpenPropreties { get { return openPropreties ?? (openPropreties = new Command(OpenWindowPropreties, true)); } }
         public Command OpenJ { get { return openJ ?? (openJ = new Command(OpenJournals, true)); } }
 
-        public Command AddZoneVirt { get { return addZoneVirt ?? (addZoneVirt = new Command( obj => AddZoneVirtual(), true)); } }
-        public Command DelZoneVirt { get { return delZoneVirt ?? (delZoneVirt = new Command(DelZoneVirtual, true)); } }
+        public Command AddZoneVirt { get { return addZoneVirt ?? (addZoneVirt = new Command(obj => AddZoneCommand(), true)); } }
+        public Command DelZoneVirt { get { return delZoneVirt ?? (delZoneVirt = new Command(RemoveZoneCommand, true)); } }
 
-        public Command AddOutVirt { get { return addOutVirt ?? (addOutVirt = new Command( obj => AddOutVirtual(), true)); } }
-        public Command DelOutVirt { get { return delOutVirt ?? (delOutVirt = new Command(DelOutVirtual, true)); } }
+        public Command AddOutVirt { get { return addOutVirt ?? (addOutVirt = new Command(obj => AddOutputItem(), true)); } }
+        public Command DelOutVirt { get { return delOutVirt ?? (delOutVirt = new Command(DelMod, true)); } }
 
         public Command OpenDialog { get { return openDialog ?? (openDialog = new Command(OpenDlg, true)); } }
         public Command SaveDialog { get { return saveDialog ?? (saveDialog = new Command(SaveDlg, true)); } }
@@ -101,7 +101,7 @@ namespace Fiber.ViewModel
                     if ((DateTime.Now - start).TotalSeconds >= Properties.Settings.Default.PollingTimeout)
                     {
                         UpdateStatus("Истекло время ожидания.");
-                        Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(ShowTimeoutMessage));
+                        Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(ShowTimeoutDialog));
                         // The timeout dialog has already been shown, so the generic error message
                         // is suppressed here to avoid two dialogs.
                         return DisableAndReturn(false, false);
@@ -138,8 +138,8 @@ namespace Fiber.ViewModel
                                 case ControlGroups.identif_gr:
                                     switch ((CIdentifComm)(Conf.Header.command))
                                     {
-                                        case CIdentifComm.com_identif_net:
-                                        case CIdentifComm.com_identif_obj:
+                                        case CIdentifComm.com_rd_ident_expension_mod:
+                                        case CIdentifComm.com_rd_ident_local_pult:
                                             switch ((ControlProtoError)Conf.RespErrorCode.error)
                                             {
                                                 case ControlProtoError.c_wait_comm: if (!func.Invoke()) return DisableAndReturn(false); break;
@@ -188,13 +188,13 @@ namespace Fiber.ViewModel
                                         case WirelessType.LadogaRK:
                                             switch ((CommandLadogaRK)(Conf.Header.command & 0x1F))
                                             {
-                                                case CommandLadogaRK.register_sensor:
-                                                case CommandLadogaRK.start_register:
-                                                case CommandLadogaRK.stop_register:
-                                                case CommandLadogaRK.set_net_parameters:
-                                                case CommandLadogaRK.save_net_config:
+                                                case CommandLadogaRK.registrat_sensor:
+                                                case CommandLadogaRK.add_brshs:
+                                                case CommandLadogaRK.cancel_registrat_sensor:
+                                                case CommandLadogaRK.set_net_param_brshs:
+                                                case CommandLadogaRK.transf_td_to_router:
                                                 case CommandLadogaRK.remove_sensor:
-                                                case CommandLadogaRK.remove_all_sensor:
+                                                case CommandLadogaRK.clr_memory_brshs:
                                                 case CommandLadogaRK.get_net_param_brshs:
                                                 case CommandLadogaRK.command_replace_sensor:
                                                     switch ((ControlProtoError)Conf.RespErrorCode.error)
@@ -217,13 +217,13 @@ namespace Fiber.ViewModel
                                         case WirelessType.LadogaRKI:
                                             switch ((CommandLadogaRK)(Conf.Header.command & 0x1F))
                                             {
-                                                case CommandLadogaRK.register_sensor:
-                                                case CommandLadogaRK.start_register:
-                                                case CommandLadogaRK.stop_register:
-                                                case CommandLadogaRK.set_net_parameters:
-                                                case CommandLadogaRK.save_net_config:
+                                                case CommandLadogaRK.registrat_sensor:
+                                                case CommandLadogaRK.add_brshs:
+                                                case CommandLadogaRK.cancel_registrat_sensor:
+                                                case CommandLadogaRK.set_net_param_brshs:
+                                                case CommandLadogaRK.transf_td_to_router:
                                                 case CommandLadogaRK.remove_sensor:
-                                                case CommandLadogaRK.remove_all_sensor:
+                                                case CommandLadogaRK.clr_memory_brshs:
                                                 case CommandLadogaRK.get_net_param_brshs:
                                                 case CommandLadogaRK.command_replace_sensor:
                                                     switch ((ControlProtoError)Conf.RespErrorCode.error)
@@ -247,16 +247,16 @@ namespace Fiber.ViewModel
                                 case ControlGroups.exp_modul_gr:
                                     switch ((CExtModComm)Conf.Header.command)
                                     {
-                                        case CExtModComm.com_init_modul:
-                                        case CExtModComm.com_list_moduls:
-                                        case CExtModComm.com_run_command:
-                                            // Repeats the outer switch so that com_init_modul,
+                                        case CExtModComm.exp_p_get_identif_modul:
+                                        case CExtModComm.exp_p_remove_modul:
+                                        case CExtModComm.exp_p_registrat_modul:
+                                            // Repeats the outer switch so that exp_p_get_identif_modul,
                                             // which reaches here, falls to the default and fails,
-                                            // while run and list commands are evaluated.
+                                            // while registration and removal are evaluated.
                                             switch ((CExtModComm)Conf.Header.command)
                                             {
-                                                case CExtModComm.com_run_command:
-                                                case CExtModComm.com_list_moduls:
+                                                case CExtModComm.exp_p_registrat_modul:
+                                                case CExtModComm.exp_p_remove_modul:
                                                     switch ((ControlProtoError)Conf.RespErrorCode.error)
                                                     {
                                                         case ControlProtoError.c_err_specif_exp_modul:
@@ -337,7 +337,7 @@ namespace Fiber.ViewModel
                                             Debug.WriteLine("*** прибор *** ");
                                             switch ((CTechnoDevRdType)(Conf.Header.type_param))
                                             {
-                                                case CTechnoDevRdType.com_rd_techno_dev_status_test:
+                                                case CTechnoDevRdType.com_tech_rd_techno_dev:
                                                     switch ((ControlProtoError)Conf.RespErrorCode.error)
                                                     {
                                                         case ControlProtoError.c_wait_comm: if (!func.Invoke()) return DisableAndReturn(false); break;
@@ -352,11 +352,11 @@ namespace Fiber.ViewModel
                                             Debug.WriteLine("*** модуль расширения *** ");
                                             switch ((CTechnoExctModRdType)(Conf.Header.type_param))
                                             {
-                                                case CTechnoExctModRdType.com_rd_techno_exct_status_test:
-                                                case CTechnoExctModRdType.com_rd_techno_exct_mod_status_mod_net:
-                                                case CTechnoExctModRdType.com_rd_techno_exct_mod_status_mod_checksum:
-                                                case CTechnoExctModRdType.com_rd_techno_exct_mod_status_mod_activate:
-                                                case CTechnoExctModRdType.com_rd_techno_exct_mod_status_mod_state:
+                                                case CTechnoExctModRdType.com_tech_rd_techno_e_modul:
+                                                case CTechnoExctModRdType.com_tech_rd_stat_e_modul:
+                                                case CTechnoExctModRdType.com_tech_rd_techno_l_pult:
+                                                case CTechnoExctModRdType.com_tech_rd_stat_l_pult:
+                                                case CTechnoExctModRdType.com_tech_rd_techno_param_modul:
                                                     switch ((ControlProtoError)Conf.RespErrorCode.error)
                                                     {
                                                         case ControlProtoError.c_wait_comm: if (!func.Invoke()) return DisableAndReturn(false); break;
@@ -370,10 +370,10 @@ namespace Fiber.ViewModel
                                             Debug.WriteLine("*** коммуникатор *** ");
                                             switch ((CTechnoCommunCntrlType)(Conf.Header.type_param))
                                             {
-                                                case CTechnoCommunCntrlType.com_technic_communicator_clear:
-                                                case CTechnoCommunCntrlType.com_technic_communicator_report:
-                                                case CTechnoCommunCntrlType.com_technic_communicator_state:
-                                                case CTechnoCommunCntrlType.com_technic_communicator_test_gsm0:
+                                                case CTechnoCommunCntrlType.com_tech_rd_all_connect_stat:
+                                                case CTechnoCommunCntrlType.com_tech_send_test_inf_connect:
+                                                case CTechnoCommunCntrlType.com_tech_sim_switch:
+                                                case CTechnoCommunCntrlType.com_tech_sim_set:
                                                     switch ((ControlProtoError)Conf.RespErrorCode.error)
                                                     {
                                                         case ControlProtoError.c_wait_comm: if (!func.Invoke()) return DisableAndReturn(false); break;
@@ -402,8 +402,8 @@ namespace Fiber.ViewModel
                                 case ControlGroups.wifi_modul_gr:
                                     switch ((Fiber.ModelRaw.CommandWifi)Conf.Header.command)
                                     {
-                                        case Fiber.ModelRaw.CommandWifi.com_cmd_wifi_point_browse:
-                                        case Fiber.ModelRaw.CommandWifi.com_cmd_wifi_point_connect:
+                                        case Fiber.ModelRaw.CommandWifi.wifi_p_rd_wifi_net_browse:
+                                        case Fiber.ModelRaw.CommandWifi.wifi_p_get_stat_wifi_modul:
                                             switch ((ControlProtoError)Conf.RespErrorCode.error)
                                             {
                                                 case ControlProtoError.c_err_specif_wifi:

@@ -719,10 +719,10 @@ namespace Fiber.ViewModel
                 spy.TurnOnBlockItem(BlockCollection, Blocks.Wifi, "1");
             }
 
-            // Turning Wi-Fi use on or off triggers WriteSmartConfguration(false).
+            // Turning Wi-Fi use on or off triggers WriteConfiguration(false).
             if(e.PropertyName == "UseWiFi")
             {
-                WriteSmartConfguration(false);
+                WriteConfiguration(false);
             }
         }
 
@@ -779,11 +779,11 @@ namespace Fiber.ViewModel
 
             if (e.PropertyName == "IfMSTypeItem")
             {
-                // Choosing the Off interface type deactivates the selected interface; any other
+                // Choosing the NoneInterface ("Отключен") type deactivates the selected interface; any other
                 // type activates it.
                 switch (EnumHelper.GetItemFromDescription<InterfaceType>(selectedMS.SelectedInterfaceFirstMS.IfMSTypeItem))
                 {
-                    case InterfaceType.Off:
+                    case InterfaceType.NoneInterface:
                         selectedMS.SelectedInterfaceFirstMS.Active = false;
                         break;
                     default:
@@ -802,7 +802,7 @@ namespace Fiber.ViewModel
             {
                 switch (EnumHelper.GetItemFromDescription<InterfaceType>(selectedMS.SelectedInterfaceSecondMS.IfMSTypeItem))
                 {
-                    case InterfaceType.Off:
+                    case InterfaceType.NoneInterface:
                         selectedMS.SelectedInterfaceSecondMS.Active = false;
                         break;
                     default:

@@ -404,13 +404,13 @@ namespace Fiber.ViewModel
                             {
                                 
                                 if(sh.LoopNormal1Ind == 0 && sh.LoopNormal2Ind == false) 
-                                    sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesCloseClose : SchemeImages.GuardDoubleSeriesCloseCloseR;
+                                    sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesCloseCloseNoR : SchemeImages.GuardDoubleSeriesCloseClose;
                                 else if(sh.LoopNormal1Ind == 1 && sh.LoopNormal2Ind == false) 
-                                        sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesOpenClose : SchemeImages.GuardDoubleSeriesOpenCloseR;
+                                        sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesOpenCloseNoR : SchemeImages.GuardDoubleSeriesOpenClose;
                                 else if(sh.LoopNormal1Ind == 0 && sh.LoopNormal2Ind == true) 
-                                            sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesCloseOpen : SchemeImages.GuardDoubleSeriesCloseOpenR;
+                                            sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesCloseOpenNoR : SchemeImages.GuardDoubleSeriesCloseOpen;
                                 else if(sh.LoopNormal1Ind == 1 && sh.LoopNormal2Ind == true) 
-                                                sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesOpenOpen : SchemeImages.GuardDoubleSeriesOpenOpenR;
+                                                sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleSeriesOpenOpenNoR : SchemeImages.GuardDoubleSeriesOpenOpen;
                                                 
                                 // The resistor choices depend on the wiring. Series wiring offers
                                 // a narrower range for R1 and R2 than parallel wiring.
@@ -420,13 +420,13 @@ namespace Fiber.ViewModel
                             else
                             {
                                                         if(sh.LoopNormal1Ind == 0 && sh.LoopNormal2Ind == false) 
-                                    sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelCloseClose : SchemeImages.GuardDoubleParallelCloseCloseR;
+                                    sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelCloseCloseNoR : SchemeImages.GuardDoubleParallelCloseClose;
                                 else if(sh.LoopNormal1Ind == 1 && sh.LoopNormal2Ind == false) 
-                                        sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelOpenClose : SchemeImages.GuardDoubleParallelOpenCloseR;
+                                        sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelOpenCloseNoR : SchemeImages.GuardDoubleParallelOpenClose;
                                 else if(sh.LoopNormal1Ind == 0 && sh.LoopNormal2Ind == true) 
-                                            sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelCloseOpen : SchemeImages.GuardDoubleParallelCloseOpenR;
+                                            sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelCloseOpenNoR : SchemeImages.GuardDoubleParallelCloseOpen;
                                 else if(sh.LoopNormal1Ind == 1 && sh.LoopNormal2Ind == true) 
-                                                sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelOpenOpen : SchemeImages.GuardDoubleParallelOpenOpenR; 
+                                                sh.SchemeImage = sh.HasR0 == false ? SchemeImages.GuardDoubleParallelOpenOpenNoR : SchemeImages.GuardDoubleParallelOpenOpen; 
                                                 
                                 sh.R1Items = EnumHelper.StringsFromEnum<E24>(E24.R5k6, E24.R12k0);
                                 sh.R2Items = EnumHelper.StringsFromEnum<E24>(E24.R3k6, E24.R7k5);
@@ -667,19 +667,19 @@ namespace Fiber.ViewModel
 
 	                        if (item.InternalInOutsEnabled)
 	                        {
-	                            currentOut.LocationFirstItems.Add(new Out.OutLocItem(item.TitleInd, item.ModTypeName));
+	                            currentOut.LocationFirstItems.Add(new Model.Out.OutLocItem(item.TitleInd, item.ModTypeName));
 	                        }
 	                    }
 	                }
 
 	                break;
 	            case OutType.Wireless:
-	                currentOut.LocationFirstItems.Add(new Out.OutLocItem("Нет", ""));
+	                currentOut.LocationFirstItems.Add(new Model.Out.OutLocItem("Нет", ""));
 	                foreach (WrlsSensItem wrlsSens in wireless.WrlsSensCollection)
 	                {
 	                    if (wrlsSens.Active)
 	                    {
-	                        currentOut.LocationFirstItems.Add(new Out.OutLocItem(wrlsSens.TitleInd, wrlsSens.Description));
+	                        currentOut.LocationFirstItems.Add(new Model.Out.OutLocItem(wrlsSens.TitleInd, wrlsSens.Description));
 	                    }
 	                }
 	                break;
@@ -774,7 +774,7 @@ namespace Fiber.ViewModel
                     {
                         if (wrlsSens.Active)
                         {
-                            if (wrlsSens.SensCategory != (ushort)SensCategory.Button) continue;
+                            if (wrlsSens.SensCategory != (ushort)ModelRaw.SensCategory.ws_kts) continue;
                             int userId = verification.IsAlertButBusy(wrlsSens.TitleInd, itemUser, userCollect);
                             if (userId < 1)
                             {

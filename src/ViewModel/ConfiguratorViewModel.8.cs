@@ -572,7 +572,7 @@ namespace Fiber.ViewModel
 				Debug.WriteLine("*** ПЕРЕДАНО НА ОТОБРАЖЕНИЕ *** ");
 				UserSensCompose(UserCollection);
 				// Предупреждения
-				VerifyConfiguration(show_success: false);
+				VerifyConfiguration(manual: false);
 
 				// Проверка обновления прошивки  
 				InfSync inf = (InfSync)Sync[14];
@@ -806,7 +806,7 @@ namespace Fiber.ViewModel
 
 			foreach (var shItem in ShCollection)
 			{
-				SetShScheme(shItem, show_message: false);
+				SetShScheme(shItem, indToNil: false);
 			}
 
 			// Подписать заново обработчик события

@@ -132,17 +132,17 @@ namespace Fiber.ViewModel
                     {
                         var wifiState = EnumHelper.Description((WifiStates)Conf.data[0]);
                         WiFi.WifiState = wifiState.Replace("%ssid%", WiFi.WifiSsid);
-                        // ConnToNet and NetNotExist are the only states that stop the loop early;
+                        // Connected and inactive are the only states that stop the loop early;
                         // any other state keeps polling until the count runs out or Polling is
                         // cleared.
-                        if (Conf.data[0] == (byte)WifiStates.ConnToNet)
+                        if (Conf.data[0] == (byte)WifiStates.ESP_STA_CONNECT_STATE_CONNECTED)
                         {
                             // Only a confirmed connection is stored as the last network, so a
                             // failed or abandoned attempt keeps the previous value.
                             Settings.Default.LastWifiNet = WiFi.WifiSsid;
                             break;
                         }
-                        if (Conf.data[0] == (byte)WifiStates.NetNotExist) break;
+                        if (Conf.data[0] == (byte)WifiStates.ESP_STA_CONNECT_STATE_INACTIVE) break;
                     }
 
                     // A new token source is made for every delay so that cancelling it ends only

@@ -200,14 +200,14 @@ namespace Fiber.ViewModel
             // now.
             if (WriteSmartSilent.CanExecute) WriteSmartSilent.DoExecute(false);
             ShowWifiConnectInd = Visibility.Visible;
-            GetWiFiState();
+            PollWiFiConnection();
             ShowSelectedNet(WiFi.WifiSsid);
         }
 
         void StopWiFiConn()
         {
             ShowWifiConnectInd = Visibility.Hidden;
-            GetWiFiState();
+            PollWiFiConnection();
         }
 
         void CorrectUSelection()
@@ -222,37 +222,9 @@ namespace Fiber.ViewModel
 
         void StateWiFiConn()
         {
-            GetWiFiState();
+            PollWiFiConnection();
         }
 
-        /// <summary>
-        /// async void: callers cannot await this. The UI indicators are set after the device
-        /// exchange finishes, not when the method returns.
-        /// </summary>
-        async void GetWiFiState()
-        {
-            await Task.Run(() =>
-            {
-                // Для обновления списка избранных
-                WiFi.Favourite = new List<Net>(Fiber.Properties.Settings.Default.Net);
-                // If the port cannot be opened, only the lambda returns. The header check and the
-                // network selection below still run on whatever Conf held before.
-                if (proto.OpenPort(DeviceType.Wink, ChannelType.COM) == false) return;
-                proto.GetConfig(ConfigEditType.edit, ConfigType.SETWLAN);
-                // The pause separates the two requests on the same open port; the SETINFO request
-                // is sent right after SETWLAN otherwise.
-                Thread.Sleep(500);
-                proto.GetConfig(ConfigEditType.edit, ConfigType.SETINFO);
-                proto.ClosePort();
-            });
-            // Only the WLS02 structure turns the connection indicator on here. Nothing here hides
-            // it for other structures; StopWiFiConn does that.
-            if (Conf.Header.p_struct_type == (int)ConfigStruct.WLS02)
-            {
-                ShowWifiConnectInd = Visibility.Visible;
-            }
-            ShowSelectedNet(WiFi.WifiSsid);
-        }
 
         void ShowSelectedNet(string net)
         {
@@ -271,27 +243,6 @@ namespace Fiber.ViewModel
             }
         }
 
-        async void GetWiFiListCmd()
-        {
-            StateInf().CleanupWithoutIndication();
-            // The result is reset so the check below reacts only to the answer to this scan
-            // request.
-            Conf.Header.p_result = Result.NONE;
-            await Task.Run(() =>
-            {
-                if (proto.OpenPort(DeviceType.Wink, ChannelType.COM) == false) return;
-                proto.GetConfig(ConfigEditType.editwithcurrentstate, ConfigType.SCANLIST);
-                lastActTime = DateTime.Now;
-                // Получить номер устройства
-                ReadSync();
-                proto.ClosePort();
-                // Формируем список ссетей
-                if (Conf.Header.p_result == Result.LENGTH_INQUIRY && Conf.Header.p_length_req == Lengths.ScanListLength)
-                {
-                    WiFi.WifiList = Conf.WifiItem.WifiList;
-                }
-            });
-        }
 
         void CancelAsyncOperation()
         {
@@ -455,244 +406,7 @@ namespace Fiber.ViewModel
             }
         }
 
-        async void ReadAllConfig()
-        {
-            ManualReset.CfgInfoClean(); // Очистка индикаторов
-            Conf.Header.p_result = Result.NONE;
 
-            // Block is set on these three items while they are being read, and cleared once all
-            // reads below are done.
-            MSItem.Block = true;
-            Arm1_2.Block = true;
-            Rs485.Block = true;
-
-            // For OBJ_BLOCK objects these three structures are not read; the state block is still
-            // read.
-            if (Conf.Header.p_confobj != object_type.OBJ_BLOCK)
-            {
-                await Task.Run(() => ConfigStructure.GetParamItem(ConfigStruct.MS));
-                await Task.Run(() => ConfigStructure.GetParamItem(ConfigStruct.ARM1_2));
-                await Task.Run(() => ConfigStructure.GetParamItem(ConfigStruct.RS485));
-            }
-
-            if (Wireless.SelectedWrlsMaster != null)
-                await Task.Run(() => Wireless.SelectedWrlsMaster.State.GetTimeLast.Get());
-            await Task.Run(() => BlockInf.GetParamItem(Blocks.STATE));
-            MSItem.Block = false;
-            Arm1_2.Block = false;
-            Rs485.Block = false;
-
-            if (Wireless.SelectedWrlsMaster != null)
-            {
-                // The full wireless state is read only when the master's flag state_ti is 1; the
-                // time query above always runs when a master is selected.
-                if (Wireless.SelectedWrlsMaster.State.GetStateFlg.state_ti == 1)
-                {
-                    await Task.Run(() => Wireless.SelectedWrlsMaster.State.Get());
-                }
-            }
-            ShowEndCommandMessage();
-        }
-
-        /// <summary>
-        /// Записать конфигурацию умным образом
-        /// </summary>
-        /// <param name="askPermission">Спросить перед записью (true), или записать без вопросов (false)</param>
-        async void WriteSmartConfguration(bool askPermission = true)
-        {
-            if (askPermission)
-            {
-            bool? result = new DialogMessage("Запись конфигурации в прибор", @"Перед записью конфигурации в прибор убедитесь, что подключённый прибор соответствует отображаемой конфигурации. Записать сейчас?").ShowDialog();
-                if (result != true)
-                {
-                    return;
-                }
-            }
-
-            // Проверяем конфигурацию
-            if (!VerifyConfiguration(false)) return;
-
-            
-            // Warning indicators are cleared before the write, so only warnings from this write
-            // are shown at the end.
-            ManualReset.CfgWarnClean(); // Очищаем индикаторы
-
-            // Remembers the values taken for manual reset before anything is written, so Compare
-            // below can show what the write changed.
-            ManualReset.GetConf();      // Запоминаем значения для ручного сброса
-
-            // Добавляем в список потоков;
-            Streams.Add(Streams.CurrTitle());
-
-
-            Conf.Header.path = CurrentDevice.Path;
-            Conf.Header.p_result = Result.NONE;
-
-            // Запись параметров пользователя в память
-            await Task.Run(() => CurrentUserAccount.SaveToFile());
-            // Conf is reinitialised before the collections are converted into it, so nothing left
-            // over from an earlier operation gets into the packets.
-            await Task.Run(() => Conf.Initialize());
-
-            Conf.ConvertAndCreateJournals(PartCollection, EthCollection, RemoteCollection);
-            Conf.OutItem.GetRelaysMask(OutCollection);
-            
-            if (CurrentDevice.DeviceEquipment == Equipment.LIS)
-            {
-                Conf.SheetStructN(SheetStruct.Lis_smart_conf);
-            }
-            else
-            {
-                Conf.SheetStructN(SheetStruct.ConfBrige);
-            }
-
-            // Sheets are numbered from 1 up to p_num_element inclusive. When p_num_element is 0,
-            // no sheet is read. CNum is the loop counter and also the sheet number the request
-            // uses.
-            for (Conf.Sh.CNum = 1; Conf.Sh.CNum <= Conf.Header.p_num_element; Conf.Sh.CNum++)
-            {
-                await Task.Run(() => ConfigStructure.GetParamItem(ConfigStruct.SH));
-                Thread.Sleep(10);
-            }
-      
-            // The copy for manual reset is taken after the sheets are read and before Conf.Write,
-            // so it holds the device-side state.
-            ManualReset.Copy(Conf);     // Формирование конфигурации для ручного сброса
-            Conf.Write();                    // Запись конфигурации в память
-
-            // The wireless array is cleared before the MS structure is sent. It is filled again
-            // during the write and then copied into ManualReset.Awrl.
-            for (int i = 0; i < MAX_WRLS_ARRAY_SIZE; i++)
-                Conf.Array_wrls[i] = 0;
-
-            ConfigStructure.PutParamItem(ConfigStruct.MS);
-
-            // By default every zone in the collection is sent. The branch below can change this
-            // count on newer structures.
-            int zCount = ZoneCollection.Count;
-
-            // Only structures from PERS2R_PERS3 upward are handled here, and only when
-            // p_count_err_st is not 0x81.
-            if (Conf.Header.p_struct_type >= Struct.PERS2R_PERS3 && Conf.Header.p_count_err_st != 0x81)
-            {
-                if (CheckModules(ModuleType.Pult_Control, 0) == true)
-                {
-                    // When a control panel module is present, one fewer zone is sent.
-                    zCount = ZoneCollection.Count - 1;
-                }
-                // Only the low byte of the count is kept: 300 zones would become 300 & 0xFF = 44.
-                zCount = zCount & 0x00FF;
-                // The LD structure is sent in groups. Group 1 goes with num 0, then group 2 goes
-                // with p_outnum.
-                Conf.Ld.group = 1;
-                Conf.Ld.num = 0;
-                
-                ConfigStructure.PutParamItem(ConfigStruct.LD);
-
-                Conf.Ld.group = 2;
-                Conf.Ld.num = Convert.ToByte(Conf.Header.p_outnum);
-                
-                ConfigStructure.PutParamItem(ConfigStruct.LD);
-
-                // S2000USB gets only one group-2 packet. Other structures also get a second one
-                // with p_outnum2.
-                if (Conf.Header.p_struct_type != Struct.S2000USB)
-                {
-                    Conf.Ld.num = Conf.Header.p_outnum2;
-                    ConfigStructure.PutParamItem(ConfigStruct.LD);
-                }
-            }
-
-            // Zn.Index goes from 0 to zCount-1 and picks the zone each ZN packet carries.
-            for (Conf.Zn.Index = 0; Conf.Zn.Index < zCount; Conf.Zn.Index++)
-            {
-                ConfigStructure.PutParamItem(ConfigStruct.ZN);
-            }
-
-            await Task.Run(() =>
-            {
-                // ActualPart walks 0 to PartitionsCount-1 and picks the partition being built. It
-                // is reset to 0 afterwards, so later code starts from the first partition.
-                Conf.Part.ActualPart = 0;
-                while (Conf.Part.ActualPart < Conf.Part.PartitionsCount)
-                {
-                    Part rdPart = new Part();
-                    rdPart.GetPartitionConfig(Conf.Part.ActualPart, PartCollection, UserCollection, ZoneCollection);
-                    Conf.Part.ActualPart++;
-                }
-                Conf.Part.ActualPart = 0;
-            });
-
-            if (Conf.Header.p_struct_type >= Struct.PERS2R_PERS3 && CheckModules(ModuleType.Bi_expander, 0))
-            {
-                // AlarmTime is scaled by 10 and truncated: 1.5 gives 15, 1.55 also gives 15.
-                // Conf.BiItem.Partition must be a valid index into PartCollection, or this line
-                // throws.
-                int buzerTimer = (int)(PartCollection[Conf.BiItem.Partition].AlarmTime * 10);
-                // The four relay masks are converted into the To232 form before they are sent in
-                // the NR4 packets below.
-                Conf.Nr4.FireRelay1 = (int)ConvertFaultMask(Conf.Nr4.FireRelay1, MaskDirection.To232, buzerTimer);
-                Conf.Nr4.FireRelay2 = (int)ConvertFaultMask(Conf.Nr4.FireRelay2, MaskDirection.To232, buzerTimer);
-                Conf.Nr4.FaultRelay1 = (int)ConvertFaultMask(Conf.Nr4.FaultRelay1, MaskDirection.To232, buzerTimer);
-                Conf.Nr4.FaultRelay2 = (int)ConvertFaultMask(Conf.Nr4.FaultRelay2, MaskDirection.To232, buzerTimer);
-
-                // NR4 goes out as four packets, numbered 0 to 3, with a 100 ms gap between them.
-                for (Conf.Nr4.PackNum = 0; Conf.Nr4.PackNum < 4; Conf.Nr4.PackNum++)
-                {
-                    ConfigStructure.PutParamItem(ConfigStruct.NR4);
-                    Thread.Sleep(100);
-                }
-            }
-            
-            
-            ConfigStructure.PutParamItem(ConfigStruct.ARM1_2);
-            ConfigStructure.PutParamItem(ConfigStruct.RS485);
-            // A 500 ms pause after the ARM1_2 and RS485 writes, before the wireless and SETINFO
-            // packets.
-            Thread.Sleep(500);
-            //----------------------------------------------------------------- Wireless
-
-            if (Conf.Header.p_struct_type >= Struct.PERS2R_PERS3 && Wireless.Items.Count != 0)
-            {
-                // The wireless block is sent only on PERS2R_PERS3 and newer, and only when at
-                // least one wireless item exists.
-                CheckModules(MODULES_WRLS);
-
-                // WRLS goes out as eight packets, numbered 0 to 7, with a 50 ms gap between them.
-                for (Conf.Wrls.pack_number = 0; Conf.Wrls.pack_number < 8; Conf.Wrls.pack_number++)
-                {
-                    ConfigStructure.PutParamItem(ConfigStruct.WRLS);
-                    Thread.Sleep(50);
-                }
-            }
-            //-----------------------------------------------------------------
-          
-            ConfigStructure.PutParamItem(ConfigStruct.SETINFO);
-            Thread.Sleep(500);
-
-            if (Conf.Header.p_struct_type >= Struct.PERS2R_PERS3)
-            {
-                // The dialer parameters are written only when an auto-dialer module is present.
-                if (CheckModules(ModuleType.Auto_dialer, 0))
-                {
-                    Conf.Programmable_Dialer.DoWriteParam();
-                }
-            }
-
-
-            await Task.Run(() => WriteSecSync());
-
-            // Сравнение конфигурации, считанной до записи и записанной
-            ManualReset.Compare(Conf);
-            ManualReset.Awrl = new BitEx(Conf.Array_wrls).Copy();
-            ManualReset.ShowCfgWarn(ManualReset.S);
-
-            // ReadAllConfig is async void and is not awaited, so the flag below is set while the
-            // re-read is still running.
-            ReadAllConfig();
-
-            CurrentDevice.confLoaded = true;
-        }
 
         /// <summary>
         /// Change tracking is suspended while values are pushed to the UI, so loading data does not
@@ -705,37 +419,7 @@ namespace Fiber.ViewModel
             spy.Resume(BlockCollection);
         }
 
-        async void RdCurrentSheet()
-        {
-            ToUIbacklightSafely();
-            StateInf().CleanupWithoutIndication();
-            Conf.Header.p_result = Result.NONE;
-            await Task.Run(() =>
-            {
-                // Преобразуем лист (шлейф) в массив байт, т.е. формируем пакет, готовимся записать
-                FromUI();
-                Conf.SheetStructN((SheetStruct)Sheet.CurrentSheet);
-                // The sheet number is cast to a byte, so numbers above 255 wrap around.
-                Conf.Sh.CNum = (byte)Sheet.CurrentSheetNumber;
-                // Получаем лист (шлейф) в массив байт
-                ConfigStructure.GetParamItem(ConfigStruct.SH);
-                // Преобразуем лист (шлейф) из массива байт в объекты интерфейса
-                ToUI();
-            });
-        }
 
-        async void WrCurrentSheet()
-        {
-            StateInf().CleanupWithoutIndication();
-            Conf.Header.p_result = Result.NONE;
-            await Task.Run(() =>
-            {
-            FromUI();
-            Conf.SheetStructN((SheetStruct)Sheet.CurrentSheet);
-            Conf.Sh.CNum = (byte)Sheet.CurrentSheetNumber;
-            ConfigStructure.PutParamItem(ConfigStruct.SH);
-            });
-        }
 
         void TieDlg(object sender)
         {
@@ -822,9 +506,9 @@ namespace Fiber.ViewModel
 
         void ShowErrorMessage()
         {
-            // The high nibble of group_typepack selects the group. For example, 0x35 >> 4 = 3.
-            // Messages are shown only for the fire group.
-            if (Conf.Header.group_typepack >> 4 == (int)GroupType.fire)
+            // The high nibble of group_typepack is the packet kind. For example, 0x25 >> 4 = 2.
+            // Messages are shown only for an error reply.
+            if (Conf.Header.group_typepack >> 4 == (int)CGroupTypePack.resp_err_grt)
             {
                 // Invoke runs on the UI thread, so this can be called from the worker tasks. If
                 // there is no Application, nothing happens.
@@ -842,7 +526,7 @@ namespace Fiber.ViewModel
 
         void ShowEndCommandMessage()
         {
-            if (Conf.Header.group_typepack >> 4 == (int)GroupType.fire)
+            if (Conf.Header.group_typepack >> 4 == (int)CGroupTypePack.resp_err_grt)
             {
                 System.Windows.Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart
                 (
@@ -854,14 +538,14 @@ namespace Fiber.ViewModel
                         NotifierType icon; // Variable to define the Message Type: Success, Warning, Error. 
 
                         // c_wait counts as success. c_err_specif_talralia counts as success only
-                        // with the specific code c_err_specif_exec. Everything else is a warning.
+                        // with the specific code l_rk_td_status_no_error. Everything else is a warning.
                         switch (Conf.RespErrorCode.error)
                         {
                             case (byte)ControlProtoError.c_wait:
                                 icon = NotifierType.Success;
                                 break;
                             case (byte)ControlProtoError.c_err_specif_talralia:
-                                    if(Conf.RespErrorCode.error_specifics == (byte)WrlsErrorStatus.c_err_specif_exec) icon = NotifierType.Success;
+                                    if(Conf.RespErrorCode.error_specifics == (byte)TalraliaSpecif.l_rk_td_status_no_error) icon = NotifierType.Success;
                                 else icon = NotifierType.Warning;
                                 break;
                             default:
@@ -1032,80 +716,6 @@ namespace Fiber.ViewModel
             SelectedUserAccount.NameAppUser = Const.CurrentUserAccount;
         }
 
-        async void AddKeyTM()
-        {
-            // The button state is refreshed from the port state before the device and link checks.
-            CurrentDevice.BtnReadState = proto.IsPortOpened();
-
-            if (DeviceType.TouchMemory != CurrentDevice.CurDev)
-            {
-                ShowMsg("Не выбран прибор", NotifierType.Warning);
-                return;
-            }
-
-            if (CurrentDevice.BtnReadState == ChannelState.NotAvailable)
-            {
-                ShowMsg("Идентификация невозможна, нет связи с прибором", NotifierType.Warning);
-                return;
-            }
-
-            var task = Task.Run(() => tm.PollingStart());
-            await task;
-            bool result = task.Result;
-
-            // If polling fails, the selected user's key stays as it was.
-            if (!result) return;
-
-            DallasKey key = tm.GetDallasKeyContent;
-
-            UpdateTouchCmd();
-
-            // A RAW key is read once for each key type. A type's key is stored only when the
-            // content read back has that type; the reader is moved on to the next type after each
-            // read.
-            if (key.Type == Keys.RAW)
-            {
-                for (int i = 0; i < tm.KeyTypesQuantity; i++)
-                {
-                    switch (tm.CurrentKeyType)
-                    {
-                        case Keys.USER:
-                            key = tm.GetDallasKeyContent;
-                            UpdateTouchCmd();
-                            if (key.Type == Keys.USER)
-                            {
-                                // Each matching type overwrites the key, so the last matching type
-                                // read wins.
-                                SelectedUser.Key = key.Full.ToString(); // Заполняем место
-                            }
-                            break;
-                        case Keys.ADMIN:
-                            key = tm.GetDallasKeyContent;
-                            UpdateTouchCmd();
-                            if (key.Type == Keys.ADMIN)
-                            {
-                                SelectedUser.Key = key.Full.ToString(); // Заполняем место
-                            }
-                            break;
-                        case Keys.SERVICE:
-                            key = tm.GetDallasKeyContent;
-                            UpdateTouchCmd();
-                            if (key.Type == Keys.SERVICE)
-                            {
-                                SelectedUser.Key = key.Full.ToString(); // Заполняем место
-                            }
-                            break;
-                    }
-                    tm.SwitchNextKey();
-                    tm.PollingStart();
-                }
-
-            }
-            else
-            {
-                SelectedUser.Key = key.Full.ToString();
-            }
-        }
 
         void AddPasswordTM()
         {
@@ -1145,32 +755,8 @@ namespace Fiber.ViewModel
             }
         }
 
-        async void PultStatus()
-        {
-            await Task.Run( () =>
-            SelectedPult.StateEx.Reset());
-            UpdateStatus("Очистка состояния пульта: " + SelectedPult.NameInd);
-        }
 
-        async void PultTechInformation()
-        {
-            await Task.Run(() =>
-            SelectedPult.TechInf.GetParamItem());
-            UpdateStatus("Обновление заводской информации пульта: " + SelectedPult.NameInd);
-        }
 
-        async void PultInformation()
-        {
-            // Output Items
-            BlockItem block = BlockCollection[(int)(Blocks.INF_OUT)];
-            UpdateStatus(block.Title + "...");
-            block.State = BlockState.Wait;
-            await Task.Run(() =>
-            SelectedPult.Inf.GetParamItem());
-            block.State = proto.GetBrigeStateResponse(out _);
-
-            UpdateAppInformationCommand(SelectedPult.Addr);
-        }
 
         void OpenThresholds()
         {
