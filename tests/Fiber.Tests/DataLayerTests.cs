@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using Fiber.ControllerRaw;
+using Fiber.Model;
+using Fiber.ModelRaw;
+using Fiber.Service;
+using Xunit;
+
+namespace Fiber.Tests
+{
+    /// <summary>Replies built as the panel builds them, parsed into Configuration.</summary>
+    public class DataLayerTests
+    {
+        private readonly Configuration Conf = Configuration.Instance();
+
+        public DataLayerTests()
+        {
+            CurrentDevice.CurCon = ConnectType.USB;
+            Constants.SetVal(DeviceType.OP4Gsm);
+        }
+
+        /// <summary>Header with CRC8, then open key 0, payload and CRC16.</summary>
+        internal static byte[] Page(byte kind, ControlGroups group, byte command, byte type, byte nmb, byte[] payload, ushort servId = 7)
+        {
+            var head = new ControlProtoHead
+            {
+                serv_id = servId,
+                group_typepack = (byte)(kind << 4 | (byte)group),
+                command = command,
+                type_param = type,
+                nmb_param = nmb,
+                data_len = (ushort)(payload.Length + 4)
+            };
+            byte[] raw = Serializer.ToRaw(head);
+            raw[15] = (byte)Crc.DowCrc8(0, raw.Take(15).ToArray());
+            byte[] body = new byte[2].Concat(payload).ToArray();
+            byte[] crc = BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, body));
+            return raw.Concat(body).Concat(crc).ToArray();
+        }
+
+        private static byte[] Request(ControlGroups group) => Page(0, group, 1, 0, 0, new byte[0]);
+
+        [Fact]
+        public void ConfigurationRepliesGoToTheirBlocks()
+        {
+            var zone = new ZoneConfig { ZoneID = Const.ID_ZONE, ZonePartIndex = 2 };
+            zone.ZoneDescript[0] = (byte)'Z';
+            var parser = new ReceivedDataParser();
+
+            parser.ParsePage(Page(1, ControlGroups.config_gr, 1, (byte)CConfigTypeOP4M_1.cnfg_t_zone, 5, Serializer.ToRaw(zone)), Request(ControlGroups.config_gr));
+            var user = new UserConfig { UserId = Const.ID_USER, CodeAccessKeyb = 4321 };
+            var pr = parser.ParsePage(Page(1, ControlGroups.config_gr, 1, (byte)CConfigTypeOP4M_1.cnfg_t_user_prof, 1, Serializer.ToRaw(user)), Request(ControlGroups.config_gr));
+
+            Assert.True(pr.isValidHeader);
+            Assert.Equal(Serializer.ToRaw(zone), Serializer.ToRaw(Conf.Zone[5]));
+            // User slots are counted from 1 on the wire.
+            Assert.Equal(4321u, Conf.User[0].CodeAccessKeyb);
+        }
+
+        [Fact]
+        public void ErrorReplyIsReportedWithItsCode()
+        {
+            var error = new byte[] { (byte)ControlProtoError.c_err_wrong_password, 0 };
+
+            var pr = new ReceivedDataParser().ParsePage(Page(2, ControlGroups.access_gr, 0, 0, 0, error), Request(ControlGroups.access_gr));
+
+            Assert.True(pr.isErrorPack);
+            Assert.Equal((byte)ControlProtoError.c_err_wrong_password, Conf.RespErrorCode.error);
+        }
+
+        [Fact]
+        public void CorruptedHeaderOrDataIsRefused()
+        {
+            byte[] page = Page(1, ControlGroups.config_gr, 1, (byte)CConfigTypeOP4M_1.cnfg_t_obj, 0, Serializer.ToRaw(new ObjConfig()));
+            byte[] badHead = (byte[])page.Clone();
+            badHead[12] ^= 1;
+            byte[] badData = (byte[])page.Clone();
+            badData[20] ^= 1;
+
+            Assert.Throws<ArgumentException>(() => new ReceivedDataParser().ParsePage(badHead, Request(ControlGroups.config_gr)));
+            Assert.Throws<ArgumentException>(() => new ReceivedDataParser().ParsePage(badData, Request(ControlGroups.config_gr)));
+        }
+
+        [Fact]
+        public void UserBlockGoesThroughItsModelAndBack()
+        {
+            var users = new InstanceCreators(DeviceType.OP4Gsm).UserCollectionCreator(new WrlsSensItem { TitleInd = "Нет" });
+            var raw = new UserConfig
+            {
+                UserId = Const.ID_USER,
+                pack1 = 0x0405,
+                CodeAccessKeyb = 1234,
+                LoginAccessPartInt = 0b0101,
+                TypeCodeAccessKey = LevelAccess.Installer,
+                TypeCodeAccessDall = LevelAccess.Room2
+            };
+            raw.CodeAccessDallas[0] = 0x5A;
+            System.Text.Encoding.Default.GetBytes("Иванов").CopyTo(raw.UserDescript, 0);
+            Conf.User[2] = raw;
+            byte[] before = Serializer.ToRaw(raw);
+
+            new UserSync(users).GetBlock();
+            Assert.True(users[2].Active);
+            Conf.User[2] = new UserConfig();
+            new UserSync(users).PutBlock();
+
+            Assert.Equal(before, Serializer.ToRaw(Conf.User[2]));
+        }
+    }
+}
