@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
+using Fiber.Model;
 using Fiber.Service;
 
 namespace Fiber.Tcp
@@ -9,39 +10,52 @@ namespace Fiber.Tcp
     /// <summary>
     /// Link to the panel through the configuration server: a TCP connection to the newest server
     /// of the Servers setting on the Port setting. Replies are reassembled from the stream and
-    /// handed out one at a time.
+    /// handed out one at a time. When the server drops the connection (the panel restarts), the
+    /// link connects again by itself, repeats the handshake and reports it.
     /// </summary>
     public class Client : ITract
     {
+        private const int ReconnectPause = 2000;
+
         private TcpClient tcp;
         private NetworkStream stream;
         private readonly FrameQueue frames = new FrameQueue();
         private volatile bool receiving;
+        private volatile bool closed;
+        private string host = "";
 
         public event Action<bool, string> EventEndConnect;
 
         public void Connect()
         {
+            closed = false;
             new Thread(() =>
             {
-                string host = Properties.Settings.Default.Servers?.Count > 0 ? Properties.Settings.Default.Servers[0] : "";
-                try
-                {
-                    int port = int.Parse(Properties.Settings.Default.Port);
-                    tcp = new TcpClient();
-                    tcp.Connect(host, port);
-                    stream = tcp.GetStream();
-                    new Thread(ReadLoop) { IsBackground = true }.Start();
-                }
-                catch (Exception ex)
-                {
-                    Log.Err(ex);
-                    Close();
+                if (Open())
+                    EventEndConnect?.Invoke(true, "Подключено к серверу конфигурирования " + host);
+                else
                     EventEndConnect?.Invoke(false, "Нет подключения к серверу конфигурирования " + host + "!");
-                    return;
-                }
-                EventEndConnect?.Invoke(true, "Подключено к серверу конфигурирования " + host);
             }) { IsBackground = true }.Start();
+        }
+
+        private bool Open()
+        {
+            host = Properties.Settings.Default.Servers?.Count > 0 ? Properties.Settings.Default.Servers[0] : "";
+            try
+            {
+                int port = int.Parse(Properties.Settings.Default.Port);
+                tcp = new TcpClient();
+                tcp.Connect(host, port);
+                stream = tcp.GetStream();
+                new Thread(ReadLoop) { IsBackground = true }.Start();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Err(ex);
+                tcp?.Close();
+                return false;
+            }
         }
 
         private void ReadLoop()
@@ -55,11 +69,20 @@ namespace Fiber.Tcp
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
-            Close();
+            tcp.Close();
+            while (!closed)
+            {
+                Thread.Sleep(ReconnectPause);
+                if (closed || !Open()) continue;
+                Write(Serializer.ToRaw(RemoteServer.CreatePack(CurrentDevice.serNmb, ServerCommand.Handshake)));
+                EventEndConnect?.Invoke(true, "Связь с прибором восстановлена");
+                return;
+            }
         }
 
         public void Close()
         {
+            closed = true;
             receiving = false;
             tcp?.Close();
         }

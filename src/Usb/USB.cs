@@ -8,7 +8,8 @@ namespace Fiber.Usb
 {
     /// <summary>
     /// Link to the panel over its USB cable (LibUsbDotNet): bulk endpoint 1 both ways; replies are
-    /// reassembled from the transfers and handed out one at a time.
+    /// reassembled from the transfers and handed out one at a time. When the panel goes away (it
+    /// restarts), the link waits for it to come back and reports that.
     /// </summary>
     public class USB : ITract
     {
@@ -16,38 +17,45 @@ namespace Fiber.Usb
         private const int VendorId = 0x0483;
         private const int ProductId = 0x5740;
         private const int TransferTimeout = 1000;
+        private const int ReconnectPause = 2000;
 
         private UsbDevice device;
         private UsbEndpointReader reader;
         private UsbEndpointWriter writer;
         private readonly FrameQueue frames = new FrameQueue();
         private volatile bool receiving;
+        private volatile bool closed;
 
         public event Action<bool, string> EventEndConnect;
 
         public void Connect()
         {
+            closed = false;
             new Thread(() =>
             {
-                try
-                {
-                    device = UsbDevice.OpenUsbDevice(new UsbDeviceFinder(VendorId, ProductId));
-                }
-                catch (Exception ex)
-                {
-                    Log.Err(ex);
-                    device = null;
-                }
-                if (device == null)
-                {
+                if (Open())
+                    EventEndConnect?.Invoke(true, "Прибор подключен по USB");
+                else
                     EventEndConnect?.Invoke(false, Tract.Instance().NoConnMessage);
-                    return;
-                }
-                reader = device.OpenEndpointReader(ReadEndpointID.Ep01);
-                writer = device.OpenEndpointWriter(WriteEndpointID.Ep01);
-                new Thread(ReadLoop) { IsBackground = true }.Start();
-                EventEndConnect?.Invoke(true, "Прибор подключен по USB");
             }) { IsBackground = true }.Start();
+        }
+
+        private bool Open()
+        {
+            try
+            {
+                device = UsbDevice.OpenUsbDevice(new UsbDeviceFinder(VendorId, ProductId));
+            }
+            catch (Exception ex)
+            {
+                Log.Err(ex);
+                device = null;
+            }
+            if (device == null) return false;
+            reader = device.OpenEndpointReader(ReadEndpointID.Ep01);
+            writer = device.OpenEndpointWriter(WriteEndpointID.Ep01);
+            new Thread(ReadLoop) { IsBackground = true }.Start();
+            return true;
         }
 
         private void ReadLoop()
@@ -59,11 +67,20 @@ namespace Fiber.Usb
                 if (ec != ErrorCode.None && ec != ErrorCode.IoTimedOut) break;
                 if (receiving && count > 0) frames.Append(buffer, count);
             }
-            Close();
+            device?.Close();
+            device = null;
+            while (!closed)
+            {
+                Thread.Sleep(ReconnectPause);
+                if (closed || !Open()) continue;
+                EventEndConnect?.Invoke(true, "Связь с прибором восстановлена");
+                return;
+            }
         }
 
         public void Close()
         {
+            closed = true;
             receiving = false;
             device?.Close();
             device = null;
