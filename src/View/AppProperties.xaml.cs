@@ -24,6 +24,7 @@ namespace Fiber.View
             // Reload discards unsaved in-memory settings changes, so the window opens with the
             // persisted values.
             Settings.Default.Reload();
+            RemPass.Password = Settings.Default.LastPass;
             if (DataContext != null)
             {
                 RemPass.DataContext = DataContext;
@@ -35,6 +36,7 @@ namespace Fiber.View
         {
             InitializeComponent();
             Settings.Default.Reload();
+            RemPass.Password = Settings.Default.LastPass;
         }
 
         /// <summary>
@@ -71,6 +73,8 @@ namespace Fiber.View
                 d.ShowDialog();
                 return;
             }
+            // A PasswordBox cannot be bound, so its text is stored here.
+            Settings.Default.LastPass = RemPass.Password;
             Settings.Default.Save();
             Close();
         }

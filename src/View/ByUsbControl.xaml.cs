@@ -15,5 +15,11 @@ namespace Fiber.View
             // Focus() does nothing and returns false until the PasswordBox is visible and enabled.
             UsbPassword.Focus();
         }
+
+        private void UsbPassword_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            // A PasswordBox cannot be bound, so its text is handed to the connection item here.
+            if (DataContext is Fiber.Model.TieItem tie) tie.PassUsb = UsbPassword.Password;
+        }
     }
 }
