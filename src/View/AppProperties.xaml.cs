@@ -45,6 +45,7 @@ namespace Fiber.View
         /// </summary>
         public void AddServerToSettings(string serverName)
         {
+            if (Settings.Default.Servers == null) Settings.Default.Servers = new System.Collections.Specialized.StringCollection();
             var ind = Settings.Default.Servers.IndexOf(serverName);
             if (ind == -1)
                 Settings.Default.Servers.Insert(0, serverName);
@@ -75,6 +76,7 @@ namespace Fiber.View
             }
             // A PasswordBox cannot be bound, so its text is stored here.
             Settings.Default.LastPass = RemPass.Password;
+            AddServerToSettings(Adress.Text);
             Settings.Default.Save();
             Close();
         }

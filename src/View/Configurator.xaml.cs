@@ -15,6 +15,10 @@ namespace Fiber.View
 			DataContext = configuratorVM;
 		}
 
+		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
+			configuratorVM.WindowClosing.DoExecute(null);
+		}
+
 		private void OnTreeViewSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) {
 			ConfiguratorViewModel CfgVM = (ConfiguratorViewModel)DataContext;
 			if (CfgVM == null) return;

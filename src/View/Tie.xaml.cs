@@ -74,6 +74,11 @@ namespace Fiber.View
             (tieViewModel?.CurControl as ImproveView)?.SetDefaultFocus();
         }
 
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            tieViewModel.WindowClosing.DoExecute(this);
+        }
+
         private void ChosenTypeConnect_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The combo index is cast straight to ConnectType, so item order must match the enum
