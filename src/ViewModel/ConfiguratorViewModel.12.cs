@@ -67,7 +67,7 @@ namespace Fiber.ViewModel
                     nmb--;
 
                     //Запрос состояния блока
-                    var success = await Task.Factory.StartNew(() => proto.MSSendTest((byte)nmb));
+                    var success = await Task.Factory.StartNew(() => proto.ModulReadStatusInfo((byte)nmb));
                     // The first send only starts the request. PollingParser then repeats the same
                     // send until the answer arrives or the wait fails.
                     if (success == true)
@@ -76,7 +76,7 @@ namespace Fiber.ViewModel
                         // and it is reset after every pass whatever the result.
                         repeatPolling = true;
 
-                        var succ = await PollingParser(() => proto.MSSendTest((byte)nmb));
+                        var succ = await PollingParser(() => proto.ModulReadStatusInfo((byte)nmb));
 
                         if (succ == true)
                         {

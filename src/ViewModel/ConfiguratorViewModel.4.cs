@@ -855,6 +855,36 @@ namespace Fiber.ViewModel
             get { return replaceSens ?? (replaceSens = new Command(obj => WrlsSensReplace(), true)); }
         }
 
+        public Command AddWrlsMaster
+        {
+            get { return addWrlsMaster ?? (addWrlsMaster = new Command(obj => WrlsAddMaster(), true)); }
+        }
+
+        public Command AddSens
+        {
+            get { return addSens ?? (addSens = new Command(obj => AddMasterSens(), true)); }
+        }
+
+        public Command AddUserSens
+        {
+            get { return addUserSens ?? (addUserSens = new Command(obj => AddMasterSens(false, true), true)); }
+        }
+
+        public Command DelSens
+        {
+            get { return delSens ?? (delSens = new Command(obj => WrlsDelSensorAsync((ModelRaw.WirelessType)Wireless.ManufactInd, true), true)); }
+        }
+
+        public Command DelAllSens
+        {
+            get { return delAllSens ?? (delAllSens = new Command(obj => ClearAllRequest(), true)); }
+        }
+
+        public Command СhangeRetranslator
+        {
+            get { return сhangeRetranslator ?? (сhangeRetranslator = new Command(obj => WrlsMoveSensToRetranslatorAsync(Wireless.SelectedWrlsSens?.ID ?? 0), true)); }
+        }
+
         public Command Jump
         {
             get { return jump ?? (jump = new Command(obj => JumpFromZone(), true)); }
