@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Fiber.Model;
+using Fiber.ModelRaw;
+using Fiber.Service;
+using Fiber.Stubs;
+using Xunit;
+
+// The tests share the Tract and Configuration singletons, CurrentDevice and the settings.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Fiber.Tests
+{
+    /// <summary>
+    /// The program's link to the panel: Tract over Client to the panel stand-in on 127.0.0.1,
+    /// the handshake, requests as Protocol builds them and replies through ReceivedDataParser.
+    /// </summary>
+    public class PanelLinkTests : IDisposable
+    {
+        private const uint Serial = 70001, Password = 1234, RemoteCode = 5555;
+        private readonly PanelServer panel = new PanelServer(0, Serial, Password, RemoteCode);
+        private readonly Tract road = Tract.Instance();
+        private readonly Configuration conf = Configuration.Instance();
+
+        private readonly StringCollection servers = Properties.Settings.Default.Servers;
+        private readonly string port = Properties.Settings.Default.Port;
+        private readonly ConnectType curCon = CurrentDevice.CurCon;
+        private readonly uint serNmb = CurrentDevice.serNmb, workPass = CurrentDevice.workPass, remoteCode = CurrentDevice.remoteCode;
+        private readonly byte devId = CurrentDevice.devId;
+        private readonly ControlProtoHead header = Configuration.Instance().Header;
+        private readonly RespErrorPack error = Configuration.Instance().RespErrorCode;
+        private readonly ZoneConfig zone = Configuration.Instance().Zone[1];
+
+        public PanelLinkTests()
+        {
+            panel.Start();
+            Properties.Settings.Default.Servers = new StringCollection { "127.0.0.1" };
+            Properties.Settings.Default.Port = panel.Port.ToString();
+            CurrentDevice.CurCon = ConnectType.Web;
+            CurrentDevice.serNmb = Serial;
+            CurrentDevice.workPass = Password;
+            CurrentDevice.remoteCode = RemoteCode;
+        }
+
+        public void Dispose()
+        {
+            road.Close();
+            panel.Stop();
+            Properties.Settings.Default.Servers = servers;
+            Properties.Settings.Default.Port = port;
+            CurrentDevice.CurCon = curCon;
+            CurrentDevice.serNmb = serNmb;
+            CurrentDevice.workPass = workPass;
+            CurrentDevice.remoteCode = remoteCode;
+            CurrentDevice.devId = devId;
+            conf.Header = header;
+            conf.RespErrorCode = error;
+            conf.Zone[1] = zone;
+        }
+
+        [Fact]
+        public void ZoneWrittenThroughTheServerReadsBack()
+        {
+            ConnectAndShakeHands();
+            Assert.False(Exchange(Request.OpenSession()).isErrorPack);
+
+            conf.Zone[1] = null;
+            Exchange(Request.Make(ControlGroups.config_gr, 1, (byte)CConfigTypeOP4M_1.cnfg_t_zone, 1));
+            Assert.Equal(0, conf.Zone[1].ZoneID);
+
+            var written = new ZoneConfig { ZoneID = Const.ID_ZONE, ZonePartIndex = 2 };
+            Assert.False(Exchange(Request.Make(ControlGroups.config_gr, 2, (byte)CConfigTypeOP4M_1.cnfg_t_zone, 1, Serializer.ToRaw(written))).isErrorPack);
+            Exchange(Request.Make(ControlGroups.config_gr, 1, (byte)CConfigTypeOP4M_1.cnfg_t_zone, 1));
+
+            Assert.Equal(Const.ID_ZONE, conf.Zone[1].ZoneID);
+            Assert.Equal(2, conf.Zone[1].ZonePartIndex);
+        }
+
+        [Fact]
+        public void WrongPanelPasswordIsRefused()
+        {
+            ConnectAndShakeHands();
+            CurrentDevice.workPass = Password + 1;
+
+            ParseResult pr = Exchange(Request.OpenSession());
+
+            Assert.True(pr.isErrorPack);
+            Assert.Equal((byte)ControlProtoError.c_err_wrong_password, conf.RespErrorCode.error);
+        }
+
+        [Fact]
+        public void ConnectWhereNothingListensFails()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Properties.Settings.Default.Port = ((IPEndPoint)free.LocalEndpoint).Port.ToString();
+            free.Stop();
+
+            Assert.False(Connect().ok);
+        }
+
+        [Fact]
+        public void UsbWithoutDeviceIsNotConnected()
+        {
+            CurrentDevice.CurCon = ConnectType.USB;
+
+            var (ok, text) = Connect();
+
+            Assert.False(ok);
+            Assert.Equal(road.NoConnMessage, text);
+        }
+
+        [Fact]
+        public void ScrambledDataNeedsTheRightKey()
+        {
+            byte[] payload = { 1, 2, 3, 4 };
+            byte[] frame = Request.Make(ControlGroups.identif_gr, 0, 0, 0, payload);
+            byte[] area = frame.Skip(16).ToArray();
+            byte[] plain = new byte[2].Concat(payload).ToArray();
+
+            new Encrypting(Serial, RemoteCode, 0).DescramblePacket(ref area);
+
+            Assert.Equal(plain.Concat(BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, plain))), area);
+            new ReceivedDataParser().ParsePage(frame, frame);
+            CurrentDevice.remoteCode = RemoteCode + 1;
+            Assert.Throws<ArgumentException>(() => new ReceivedDataParser().ParsePage(frame, frame));
+        }
+
+        private (bool ok, string text) Connect()
+        {
+            var end = new TaskCompletionSource<(bool, string)>();
+            Action<bool, string> handler = (ok, text) => end.TrySetResult((ok, text));
+            road.EventEndConnect += handler;
+            road.Connect();
+            Assert.True(end.Task.Wait(5000), "no end of connect");
+            road.EventEndConnect -= handler;
+            return end.Task.Result;
+        }
+
+        private void ConnectAndShakeHands()
+        {
+            Assert.True(Connect().ok);
+            Assert.True(road.WriteAwait(Serializer.ToRaw(RemoteServer.CreatePack(Serial, ServerCommand.Handshake))).Result);
+        }
+
+        /// <summary>One request and its reply, as Protocol.Communicate sends and parses them</summary>
+        private ParseResult Exchange(byte[] request)
+        {
+            road.EventStart();
+            Assert.True(road.Write(request));
+            for (var start = DateTime.Now; !road.DataAvailable(); Thread.Sleep(1))
+                Assert.True((DateTime.Now - start).TotalSeconds < 5, "no reply");
+            ParseResult pr = new ReceivedDataParser().ParsePage(road.GetData(), request);
+            road.EventStop();
+            Assert.True(pr.isValidHeader);
+            return pr;
+        }
+    }
+
+    /// <summary>Requests built as Protocol.AddComm builds them over Web (Protocol.cs is not in the build yet)</summary>
+    internal static class Request
+    {
+        private static readonly Random rand = new Random();
+
+        public static byte[] Make(ControlGroups group, byte command, byte type, byte nmb, byte[] payload = null)
+        {
+            payload = (byte[])(payload ?? new byte[0]).Clone();
+            var head = new ControlProtoHead
+            {
+                obj_id = CurrentDevice.serNmb,
+                serv_id = (ushort)rand.Next(1, 65534),
+                group_typepack = (byte)group,
+                command = command,
+                type_param = type,
+                nmb_param = nmb,
+                data_len = (ushort)(2 + payload.Length + 2)
+            };
+            byte[] raw = Serializer.ToRaw(head);
+            raw[raw.Length - 1] = (byte)Crc.DowCrc8(0, raw.Take(raw.Length - 1).ToArray());
+
+            var enc = new Encrypting(CurrentDevice.serNmb, CurrentDevice.remoteCode, CurrentDevice.sysId);
+            if (group == ControlGroups.access_gr || group == ControlGroups.control_gr)
+                enc.EncryptBlock(ref payload);
+            var data = new byte[head.data_len];
+            payload.CopyTo(data, 2);
+            BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, data.Take(data.Length - 2).ToArray())).CopyTo(data, data.Length - 2);
+            enc.ScramblePacket(ref data);
+            return raw.Concat(data).ToArray();
+        }
+
+        /// <summary>As Protocol.AccessOpenSession: u32 password and 4 zero bytes</summary>
+        public static byte[] OpenSession()
+        {
+            return Make(ControlGroups.access_gr, 0, 0, 0, BitConverter.GetBytes((ulong)CurrentDevice.workPass));
+        }
+    }
+}
