@@ -16,10 +16,8 @@ namespace Fiber.Stubs
                 Console.Error.WriteLine("usage: mono PanelServer.exe <port> <serial> <password> [remote code] [system id]");
                 return 1;
             }
-            // The panel holds as many blocks as the program counts for its code, which
-            // Constants.SetVal (internal to the program) sets once the code is read.
-            typeof(CurrentDevice).Assembly.GetType("Fiber.Model.Constants").GetMethod("SetVal")
-                .Invoke(null, new object[] { DeviceType.OP4Gsm });
+            // The panel holds as many blocks as the program counts for its code.
+            Constants.SetVal(DeviceType.OP4Gsm);
 
             var server = new PanelServer(int.Parse(args[0]), uint.Parse(args[1]), uint.Parse(args[2]),
                 args.Length > 3 ? uint.Parse(args[3]) : 0, args.Length > 4 ? uint.Parse(args[4]) : 0);

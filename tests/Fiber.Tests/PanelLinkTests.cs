@@ -11,9 +11,6 @@ using Fiber.Service;
 using Fiber.Stubs;
 using Xunit;
 
-// The tests share the Tract and Configuration singletons, CurrentDevice and the settings.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Fiber.Tests
 {
     /// <summary>
