@@ -34,13 +34,14 @@ namespace Fiber.Tests
         }
 
         [Fact]
-        public void SavedUserSignsInWithItsPasswordOnly()
+        public void SavedUserSignsInWithItsPasswordAndGetsOnlyItsRights()
         {
             var editor = new Authorization
             {
                 DBAppCollection = new ObservableCollection<DataBaseItem>
                 {
-                    new DataBaseItem { Login = "oper", Pass = "secret", ReadConf = true }
+                    new DataBaseItem { Login = "admin", Pass = "root", DBEdit = true },
+                    new DataBaseItem { Login = "oper", Pass = "secret", ReadConf = true, Journal = true }
                 }
             };
             Assert.True(editor.SaveToFile());
@@ -50,6 +51,9 @@ namespace Fiber.Tests
             Assert.True(auth.Verify("oper", "secret"));
             Assert.False(auth.Verify("oper", "Secret"));
             Assert.False(auth.Verify("user", "1234"));
+            Assert.True(auth.AccessItem("oper", AccessType.Journal));
+            Assert.False(auth.AccessItem("oper", AccessType.Tech));
+            Assert.False(auth.AccessItem("oper", AccessType.DBEdit));
         }
     }
 }
