@@ -9,36 +9,19 @@ namespace Fiber.Tcp
 {
     /// <summary>
     /// Link to the panel through the configuration server: a TCP connection to the newest server
-    /// of the Servers setting on the Port setting. Replies are reassembled from the stream and
-    /// handed out one at a time. When the server drops the connection (the panel restarts), the
-    /// link connects again by itself, repeats the handshake and reports it.
+    /// of the Servers setting on the Port setting. When the server drops the connection (the panel
+    /// restarts), the link connects again and repeats the handshake.
     /// </summary>
-    public class Client : ITract
+    public class Client : FrameLink
     {
-        private const int ReconnectPause = 2000;
-
         private TcpClient tcp;
         private NetworkStream stream;
-        private readonly FrameQueue frames = new FrameQueue();
-        private volatile bool receiving;
-        private volatile bool closed;
         private string host = "";
 
-        public event Action<bool, string> EventEndConnect;
+        protected override string ConnectedMessage => "Подключено к серверу конфигурирования " + host;
+        protected override string FailedMessage => "Нет подключения к серверу конфигурирования " + host + "!";
 
-        public void Connect()
-        {
-            closed = false;
-            new Thread(() =>
-            {
-                if (Open())
-                    EventEndConnect?.Invoke(true, "Подключено к серверу конфигурирования " + host);
-                else
-                    EventEndConnect?.Invoke(false, "Нет подключения к серверу конфигурирования " + host + "!");
-            }) { IsBackground = true }.Start();
-        }
-
-        private bool Open()
+        protected override bool Open()
         {
             host = Properties.Settings.Default.Servers?.Count > 0 ? Properties.Settings.Default.Servers[0] : "";
             try
@@ -65,45 +48,27 @@ namespace Fiber.Tcp
             {
                 int count;
                 while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
-                    if (receiving) frames.Append(buffer, count);
+                    Received(buffer, count);
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
             tcp.Close();
-            while (!closed)
-            {
-                Thread.Sleep(ReconnectPause);
-                if (closed || !Open()) continue;
-                Write(Serializer.ToRaw(RemoteServer.CreatePack(CurrentDevice.serNmb, ServerCommand.Handshake)));
-                EventEndConnect?.Invoke(true, "Связь с прибором восстановлена");
-                return;
-            }
+            Reopen(() => Write(Serializer.ToRaw(RemoteServer.CreatePack(CurrentDevice.serNmb, ServerCommand.Handshake))));
         }
 
-        public void Close()
+        public override void Close()
         {
             closed = true;
-            receiving = false;
+            EventStop();
             tcp?.Close();
         }
 
-        public bool CheckConnect()
+        public override bool CheckConnect()
         {
             return tcp != null && tcp.Connected;
         }
 
-        public void EventStart()
-        {
-            frames.Clear();
-            receiving = true;
-        }
-
-        public void EventStop()
-        {
-            receiving = false;
-        }
-
-        public bool Write(byte[] buf)
+        public override bool Write(byte[] buf)
         {
             try
             {
@@ -115,19 +80,6 @@ namespace Fiber.Tcp
                 Log.Err(ex);
                 return false;
             }
-        }
-
-        /// <summary>Reading a reply through GetData is what takes it.</summary>
-        public bool DataAvailable
-        {
-            get => frames.Available;
-            set { }
-        }
-
-        public byte[] GetData
-        {
-            get => frames.Take();
-            set => frames.Put(value);
         }
     }
 }

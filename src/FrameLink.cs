@@ -1,0 +1,84 @@
+using System;
+using System.Threading;
+
+namespace Fiber
+{
+    /// <summary>
+    /// What the USB and TCP links share: replies are cut from the received bytes and handed out
+    /// one at a time while receiving is on, and a lost link is opened again by itself (the panel
+    /// restarts after a firmware update or a factory reset) and reported.
+    /// </summary>
+    public abstract class FrameLink : ITract
+    {
+        private const int ReconnectPause = 2000;
+
+        private readonly FrameQueue frames = new FrameQueue();
+        private volatile bool receiving;
+        protected volatile bool closed;
+
+        public event Action<bool, string> EventEndConnect;
+
+        /// <summary>Opens the link and starts reading; false when it cannot be opened.</summary>
+        protected abstract bool Open();
+
+        public abstract void Close();
+        public abstract bool CheckConnect();
+        public abstract bool Write(byte[] buf);
+
+        /// <summary>Сообщения о результате подключения</summary>
+        protected abstract string ConnectedMessage { get; }
+        protected abstract string FailedMessage { get; }
+
+        public void Connect()
+        {
+            closed = false;
+            new Thread(() =>
+            {
+                bool opened = Open();
+                EventEndConnect?.Invoke(opened, opened ? ConnectedMessage : FailedMessage);
+            }) { IsBackground = true }.Start();
+        }
+
+        protected void Received(byte[] buffer, int count)
+        {
+            if (receiving) frames.Append(buffer, count);
+        }
+
+        /// <summary>Called when the link is lost: opens it again until it is closed on purpose.</summary>
+        protected void Reopen(Action reopened = null)
+        {
+            while (!closed)
+            {
+                Thread.Sleep(ReconnectPause);
+                if (closed || !Open()) continue;
+                reopened?.Invoke();
+                EventEndConnect?.Invoke(true, "Связь с прибором восстановлена");
+                return;
+            }
+        }
+
+        public void EventStart()
+        {
+            frames.Clear();
+            receiving = true;
+        }
+
+        public void EventStop()
+        {
+            receiving = false;
+        }
+
+        /// <summary>Reading a reply through GetData is what takes it.</summary>
+        public bool DataAvailable
+        {
+            get => frames.Available;
+            set { }
+        }
+
+        public byte[] GetData
+        {
+            get => frames.Take();
+            set => frames.Put(value);
+        }
+    }
+}
