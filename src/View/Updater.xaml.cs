@@ -143,6 +143,10 @@ namespace Fiber.View
 		}
 
 		private void Window_Loaded(object sender, RoutedEventArgs e) {
+			// История изменений с сервера обновления
+			CheckVersion history = new CheckVersion();
+			history.HistoryAvailable += DescriptionChange;
+			history.LoadHistory();
 			if (autoInstall) BtnInstall_Click(null, null);
 		}
 	} // public partial class Updater : Window
