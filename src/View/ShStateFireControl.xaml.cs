@@ -6,7 +6,7 @@ namespace Fiber.View
     {
         public ShStateFireControl()
         {
-            // Loads the markup, which declares only an empty Grid, so this view shows nothing.
+            // Loads the markup: the fire loop's state fields of the selected loop.
             InitializeComponent();
         }
     }
