@@ -81,10 +81,6 @@ namespace Fiber.Tests
             Assert.Throws<ArgumentException>(() => new ReceivedDataParser().ParsePage(badData, Request(ControlGroups.config_gr)));
         }
 
-        /// <summary>
-        /// Protocol's exchange names WPF types (its busy and error dialogs), so the request is
-        /// taken from its queue as AddComm builds it for sending.
-        /// </summary>
         [Theory]
         [InlineData(ConnectType.USB)]
         [InlineData(ConnectType.Web)]
@@ -92,12 +88,8 @@ namespace Fiber.Tests
         {
             CurrentDevice.CurCon = link;
             CurrentDevice.serNmb = 123456;
-            var proto = new Protocol();
-            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
             byte[] payload = { 1, 2, 3, 4 };
-            typeof(Protocol).GetMethod("AddComm", flags).Invoke(proto, new object[]
-                { 0u, (byte)0, ControlGroups.config_gr, (byte)2, (byte)CConfigTypeOP4M_1.cnfg_t_obj, (byte)0, (ushort)payload.Length, payload });
-            byte[] request = (byte[])((System.Collections.Queue)typeof(Protocol).GetField("CommandQueue", flags).GetValue(proto)).Dequeue();
+            byte[] request = Fiber.Tests.Request.Make(ControlGroups.config_gr, 2, (byte)CConfigTypeOP4M_1.cnfg_t_obj, 0, payload);
 
             new ReceivedDataParser().ParsePage(request, request);
 

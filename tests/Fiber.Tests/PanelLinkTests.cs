@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Fiber.Model;
@@ -159,35 +161,21 @@ namespace Fiber.Tests
         }
     }
 
-    /// <summary>Requests built as Protocol.AddComm builds them over Web (Protocol.cs is not in the build yet)</summary>
+    /// <summary>
+    /// Requests as Protocol.AddComm builds them, taken from its queue: Protocol's exchange names
+    /// WPF types (its busy and error dialogs).
+    /// </summary>
     internal static class Request
     {
-        private static readonly Random rand = new Random();
+        private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic;
 
         public static byte[] Make(ControlGroups group, byte command, byte type, byte nmb, byte[] payload = null)
         {
             payload = (byte[])(payload ?? new byte[0]).Clone();
-            var head = new ControlProtoHead
-            {
-                obj_id = CurrentDevice.serNmb,
-                serv_id = (ushort)rand.Next(1, 65534),
-                group_typepack = (byte)group,
-                command = command,
-                type_param = type,
-                nmb_param = nmb,
-                data_len = (ushort)(2 + payload.Length + 2)
-            };
-            byte[] raw = Serializer.ToRaw(head);
-            raw[raw.Length - 1] = (byte)Crc.DowCrc8(0, raw.Take(raw.Length - 1).ToArray());
-
-            var enc = new Encrypting(CurrentDevice.serNmb, CurrentDevice.remoteCode, CurrentDevice.sysId);
-            if (group == ControlGroups.access_gr || group == ControlGroups.control_gr)
-                enc.EncryptBlock(ref payload);
-            var data = new byte[head.data_len];
-            payload.CopyTo(data, 2);
-            BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, data.Take(data.Length - 2).ToArray())).CopyTo(data, data.Length - 2);
-            enc.ScramblePacket(ref data);
-            return raw.Concat(data).ToArray();
+            var proto = new Protocol();
+            typeof(Protocol).GetMethod("AddComm", Flags).Invoke(proto, new object[]
+                { 0u, (byte)0, group, command, type, nmb, (ushort)payload.Length, payload });
+            return (byte[])((Queue)typeof(Protocol).GetField("CommandQueue", Flags).GetValue(proto)).Dequeue();
         }
 
         /// <summary>As Protocol.AccessOpenSession: u32 password and 4 zero bytes</summary>
