@@ -373,7 +373,7 @@ namespace Fiber
             else
             {
                 // Success path. attemptsCount resets only here and on abandon. The result still
-                // depends on the error code stored in Conf.
+                // depends on the error code of the last reply when it is an error reply.
                 Statusbar?.Invoke(Arg.msg);
                 attemptsCount = 0;
                 res = ErrorParser();
@@ -406,10 +406,9 @@ namespace Fiber
                             new OpenWindow<Tie>().Show();
                         }));
                 }
+                return !HeavyError(Conf.RespErrorCode);
             }
-            // Conf.RespErrorCode is checked even when the header is not an error reply, so a stale
-            // code from an earlier reply can affect this result.
-            return !HeavyError(Conf.RespErrorCode);
+            return true;
         }
 
         /// <summary>
@@ -882,8 +881,8 @@ namespace Fiber
 
         /// <summary>
         /// Queues a single sheet write. Users go to device index i + 1, while Gsm, Obj, Eth,
-        /// Remote, Other, Wrls and Wifi always use index 0 and ignore i. Here Other writes both
-        /// RS485 and SNTP, but the whole-block writers write only RS485.
+        /// Remote, Other, Wrls and Wifi always use index 0 and ignore i. Other writes both RS485
+        /// and SNTP, and the whole-block writers write Other and Wifi through here.
         /// </summary>
         void AddToQueue(Blocks block, byte i)
         {
@@ -944,8 +943,7 @@ namespace Fiber
 
         /// <summary>
         /// Queues the whole block. Wireless sensors are written only when their slot holds the
-        /// wireless sensor ID, and the other slots are skipped. Wifi has no case here, so a
-        /// whole-block Wifi request queues nothing.
+        /// wireless sensor ID, and the other slots are skipped.
         /// </summary>
         void AddBlockToWrite(Blocks block)
         {
@@ -974,7 +972,8 @@ namespace Fiber
                     AddWriteConfig(CConfigTypeOP4M_1.cnfg_t_obj, 0, Serializer.ToRaw(Conf.Obj), (ushort)Marshal.SizeOf(Conf.Obj));
                     break;
                 case Blocks.Other:
-                    AddWriteConfig(CConfigTypeOP4M_1.cnfg_t_rs485, 0, Serializer.ToRaw(Conf.RS485), (ushort)Marshal.SizeOf(Conf.RS485));
+                case Blocks.Wifi:
+                    AddToQueue(block, 0);
                     break;
                 case Blocks.Out:
                     for (byte i = 0; i < CurrentDevice.MaxLocalOut; i++)
@@ -1114,7 +1113,8 @@ namespace Fiber
                     AddWriteConfig(CConfigTypeOP4M_1.cnfg_t_control_serv, 0, Serializer.ToRaw(Conf.ConfigServ), (ushort)Marshal.SizeOf(Conf.ConfigServ));
                     break;
                 case Blocks.Other:
-                    AddWriteConfig(CConfigTypeOP4M_1.cnfg_t_rs485, 0, Serializer.ToRaw(Conf.RS485), (ushort)Marshal.SizeOf(Conf.RS485));
+                case Blocks.Wifi:
+                    AddToQueue(block, 0);
                     break;
                 case Blocks.Wrls:
                     AddWriteConfig(CConfigTypeOP4M_1.cnfg_t_wirelesss_master, 0, Serializer.ToRaw(Conf.WMConfig), (ushort)Marshal.SizeOf(Conf.WMConfig));

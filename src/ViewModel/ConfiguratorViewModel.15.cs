@@ -250,8 +250,7 @@ namespace Fiber.ViewModel
             bool? dres = false;
             Res = new DialogAddLadogaRK(1, 1, 3, 5, 1, false, 0, 0, false);
             dres = Res.ShowDialog();
-            // Any dialog result except null goes on, including false.
-            if (dres != null)
+            if (dres == true)
             {
                 lRKD.net_nmb = (byte)Rand.Next(1, 255);
                 lRKD.pack1 &= 0;
@@ -320,7 +319,7 @@ namespace Fiber.ViewModel
             bool? dres = false;
             Res = new DialogAddLadogaRK(1, 1, 3, 5, 1, false, 0, 0, false);
             dres = Res.ShowDialog();
-            if (dres != null)
+            if (dres == true)
             {
                 // This value is replaced before use.
                 rnd = (byte)Rand.Next(1, 255);

@@ -720,7 +720,7 @@ namespace Fiber.ViewModel
         void AddPasswordTM()
         {
             bool? result = false;
-            DialogGet dlg = new DialogGet("Добавление пароля", "Введите пароль (до 7 символов)", "", "", true);
+            DialogGet dlg = new DialogGet("Добавление пароля", "Введите пароль (до 7 символов)", "", "");
             result = dlg.ShowDialog();
 
             if (result == true)

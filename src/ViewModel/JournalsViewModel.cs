@@ -745,14 +745,14 @@ namespace Fiber.ViewModel
                             {
                                 case CLogComm.com_rd_log_open:
                                     // The reply to open starts with a 16-bit count or last index.
-                                    // Reading starts at most 100 records before it. Example: 350
-                                    // gives an offset of 250.
+                                    // The offset counts records back from the end, so at most the
+                                    // last 100 are read. Example: 350 gives an offset of 100.
                                     ushort lastIndex = BitConverter.ToUInt16(Conf.data, 0);
                                     offset = 0;
                                     // When there are 100 records or fewer, the offset is set to
                                     // lastIndex itself and not to 0.
                                     if (lastIndex <= 100) offset = lastIndex;
-                                    else offset = (ushort)(lastIndex - 100);
+                                    else offset = 100;
                                     await System.Threading.Tasks.Task.Factory.StartNew(() => proto.JourmalReadLast(JType, offset));
                                     break;
                             }

@@ -100,6 +100,17 @@ namespace Fiber.Tests
         }
 
         [Fact]
+        public void WholeBlockWritesWhatItsSheetWrites()
+        {
+            foreach (var block in new[] { Blocks.Other, Blocks.Wifi })
+            {
+                var sheet = Fiber.Tests.Request.Queued("AddToQueue", block, (byte)0).Select(h => h.type_param);
+                Assert.Equal(sheet, Fiber.Tests.Request.Queued("AddBlockToWrite", block).Select(h => h.type_param));
+            }
+            Assert.Contains((byte)CConfigTypeOP4M_1.cnfg_t_sntp_serv, Fiber.Tests.Request.Queued("AddBlockToWrite", Blocks.Other).Select(h => h.type_param));
+        }
+
+        [Fact]
         public void UserBlockGoesThroughItsModelAndBack()
         {
             var users = new InstanceCreators(DeviceType.OP4Gsm).UserCollectionCreator(new WrlsSensItem { TitleInd = "Нет" });

@@ -178,6 +178,15 @@ namespace Fiber.Tests
             return (byte[])((Queue)typeof(Protocol).GetField("CommandQueue", Flags).GetValue(proto)).Dequeue();
         }
 
+        /// <summary>The requests a Protocol method queues, read back by the parser as the panel reads them</summary>
+        public static ControlProtoHead[] Queued(string method, params object[] args)
+        {
+            var proto = new Protocol();
+            typeof(Protocol).GetMethod(method, Flags).Invoke(proto, args);
+            var queue = (Queue)typeof(Protocol).GetField("CommandQueue", Flags).GetValue(proto);
+            return queue.Cast<byte[]>().Select(Serializer.FromRaw<ControlProtoHead>).ToArray();
+        }
+
         /// <summary>As Protocol.AccessOpenSession: u32 password and 4 zero bytes</summary>
         public static byte[] OpenSession()
         {
