@@ -15,6 +15,7 @@ namespace Fiber
         private readonly FrameQueue frames = new FrameQueue();
         private volatile bool receiving;
         protected volatile bool closed;
+        private SynchronizationContext caller;
 
         public event Action<bool, string> EventEndConnect;
 
@@ -29,14 +30,22 @@ namespace Fiber
         protected abstract string ConnectedMessage { get; }
         protected abstract string FailedMessage { get; }
 
+        /// <summary>The result, and a later reopening, are raised on the thread that called Connect.</summary>
         public void Connect()
         {
             closed = false;
+            caller = SynchronizationContext.Current;
             new Thread(() =>
             {
                 bool opened = Open();
-                EventEndConnect?.Invoke(opened, opened ? ConnectedMessage : FailedMessage);
+                Report(opened, opened ? ConnectedMessage : FailedMessage);
             }) { IsBackground = true }.Start();
+        }
+
+        private void Report(bool result, string message)
+        {
+            if (caller == null) EventEndConnect?.Invoke(result, message);
+            else caller.Post(_ => EventEndConnect?.Invoke(result, message), null);
         }
 
         protected void Received(byte[] buffer, int count)
@@ -52,7 +61,7 @@ namespace Fiber
                 Thread.Sleep(ReconnectPause);
                 if (closed || !Open()) continue;
                 reopened?.Invoke();
-                EventEndConnect?.Invoke(true, "Связь с прибором восстановлена");
+                Report(true, "Связь с прибором восстановлена");
                 return;
             }
         }

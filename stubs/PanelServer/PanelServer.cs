@@ -1,8 +1,10 @@
 // A stand-in for the configuration server and the panel behind it, for tests and tries.
 // It listens on 127.0.0.1 only, takes the program's handshake (PackToConfigServer), then answers
 // each request as a panel would, from a store it keeps in memory: identification, the access
-// session, configuration blocks and pages, the journal, control and techno states and a firmware
-// update. Frames, CRCs and scrambling are the program's own (ControlProtoHead, Crc, Encrypting).
+// session, configuration blocks and pages, the journal, control and techno states, a firmware
+// update and a factory reset. Frames, CRCs and scrambling are the program's own (ControlProtoHead,
+// Crc, Encrypting). On a second port it also stands for the panel's USB cable: frames as the
+// program sends them over USB, with no handshake and no scrambling (see stubs/LibUsbDotNet).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,15 +21,17 @@ using Fiber.Service;
 namespace Fiber.Stubs
 {
     /// <summary>
-    /// One panel (code 71) behind a configuration server on 127.0.0.1. Every connection has its own
-    /// access session and journal cursor; the store is the panel's and is shared by all of them.
+    /// One panel (code 71) behind a configuration server on 127.0.0.1, and on its USB link when a
+    /// USB port is given. Every connection has its own access session and journal cursor; the store
+    /// is the panel's and is shared by all of them. Installing an update and the factory reset
+    /// restart the panel: every connection is dropped and both ports are closed for a moment.
     /// Block counts and sizes are those of UnstructDataParser.Layout() when the stand-in is made
     /// (under the limits in CurrentDevice then).
     /// </summary>
     public class PanelServer
     {
         public const byte DeviceCode = 71;
-        public const ushort SoftVersion = 0x1203;                        // 1.2.0.3
+        public const ushort SoftVersion = 0x1203;                        // 1.2.0.3 until an update
         public const uint HardVersion = 1u << 24 | 1u << 16 | DeviceCode; // 1.71.1
 
         private const int HeadSize = 16;
@@ -35,12 +39,15 @@ namespace Fiber.Stubs
         private const int RecordsInReply = 64;
         private const int MaxUpdateBlock = 1032;
         private const int TargetNameSize = 64;
+        private const int RestartPause = 1000;
         // Строки охранного журнала программы: удаленное изменение настройки, вход в удаленное программирование
         private const ushort EventRemoteChange = 16;
         private const ushort EventRemoteProgramming = 37;
 
         private readonly uint serial, password, remoteCode, sysId;
-        private readonly TcpListener listener;
+        private TcpListener listener, usbListener;
+        private int port, usbPort;
+        private volatile bool stopped;
         private readonly List<TcpClient> clients = new List<TcpClient>();
         private readonly object panel = new object();
 
@@ -52,7 +59,9 @@ namespace Fiber.Stubs
         private readonly OutState outs = new OutState();
         private readonly ALLidentificators identity;
         private byte[] updateTarget = new byte[TargetNameSize];
-        private int updateBlocks, updateBytes;
+        // Блоки файла обновления по номеру страницы; нулевая - заголовок файла (BskFirstPage)
+        private readonly SortedDictionary<int, byte[]> updatePages = new SortedDictionary<int, byte[]>();
+        private ushort softVersion = SoftVersion;
 
         /// <summary>State of one connection</summary>
         private class Session
@@ -67,15 +76,18 @@ namespace Fiber.Stubs
         {
             public bool Error;
             public byte[] Data;
+            public bool Restart;
         }
 
-        public PanelServer(int port, uint serial, uint password, uint remoteCode = 0, uint sysId = 0)
+        /// <summary>usbPort: the port of the USB link, none when negative; 0 takes a free one, as port does</summary>
+        public PanelServer(int port, uint serial, uint password, uint remoteCode = 0, uint sysId = 0, int usbPort = -1)
         {
             this.serial = serial;
             this.password = password;
             this.remoteCode = remoteCode;
             this.sysId = sysId;
-            listener = new TcpListener(IPAddress.Loopback, port);
+            this.port = port;
+            this.usbPort = usbPort;
             foreach (var (type, count, size) in UnstructDataParser.Layout())
             {
                 for (int i = 0; i < count; i++)
@@ -92,17 +104,38 @@ namespace Fiber.Stubs
         }
 
         /// <summary>Port listened on (a free one when the stand-in was made with port 0)</summary>
-        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+        public int Port => port;
+
+        /// <summary>Port of the USB link</summary>
+        public int UsbPort => usbPort;
 
         public void Start()
         {
-            listener.Start();
-            new Thread(AcceptLoop) { IsBackground = true }.Start();
+            stopped = false;
+            listener = Listen(ref port, false);
+            if (usbPort >= 0) usbListener = Listen(ref usbPort, true);
         }
 
         public void Stop()
         {
-            listener.Stop();
+            stopped = true;
+            Drop();
+        }
+
+        private TcpListener Listen(ref int at, bool usb)
+        {
+            var l = new TcpListener(IPAddress.Loopback, at);
+            l.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            l.Start();
+            at = ((IPEndPoint)l.LocalEndpoint).Port;
+            new Thread(() => AcceptLoop(l, usb)) { IsBackground = true }.Start();
+            return l;
+        }
+
+        private void Drop()
+        {
+            listener?.Stop();
+            usbListener?.Stop();
             lock (clients)
             {
                 foreach (var client in clients)
@@ -111,15 +144,23 @@ namespace Fiber.Stubs
             }
         }
 
-        private void AcceptLoop()
+        /// <summary>The panel restarts: links drop, and it answers again after a pause</summary>
+        private void Restart()
+        {
+            Drop();
+            Thread.Sleep(RestartPause);
+            if (!stopped) Start();
+        }
+
+        private void AcceptLoop(TcpListener l, bool usb)
         {
             try
             {
                 while (true)
                 {
-                    TcpClient client = listener.AcceptTcpClient();
+                    TcpClient client = l.AcceptTcpClient();
                     lock (clients) clients.Add(client);
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    new Thread(() => Serve(client, usb)) { IsBackground = true }.Start();
                 }
             }
             catch (SocketException) { }
@@ -129,17 +170,18 @@ namespace Fiber.Stubs
         #region Link
 
         /// <summary>
-        /// The handshake first (a wrong one closes the connection, a right one gets no reply), then
-        /// one reply to each request. A header with a wrong CRC8 loses the framing and closes the
-        /// connection; a data area with a wrong CRC16 is dropped without a reply, as by a panel.
+        /// Through the server the handshake first (a wrong one closes the connection, a right one
+        /// gets no reply); then one reply to each request. A header with a wrong CRC8 loses the
+        /// framing and closes the connection; a data area with a wrong CRC16 is dropped without a
+        /// reply, as by a panel. A reply that restarts the panel is sent before it restarts.
         /// </summary>
-        private void Serve(TcpClient client)
+        private void Serve(TcpClient client, bool usb)
         {
             var session = new Session();
             try
             {
                 NetworkStream stream = client.GetStream();
-                if (!Handshake(ReadExactly(stream, Marshal.SizeOf(typeof(PackToConfigServer))))) return;
+                if (!usb && !Handshake(ReadExactly(stream, Marshal.SizeOf(typeof(PackToConfigServer))))) return;
                 while (true)
                 {
                     byte[] raw = ReadExactly(stream, HeadSize);
@@ -147,8 +189,9 @@ namespace Fiber.Stubs
                     var head = Serializer.FromRaw<ControlProtoHead>(raw);
                     byte[] area = ReadExactly(stream, head.data_len);
                     if (area == null) return;
-                    byte[] reply = Answer(head, area, session);
+                    byte[] reply = Answer(head, area, session, usb, out bool restart);
                     if (reply != null) stream.Write(reply, 0, reply.Length);
+                    if (restart) new Thread(Restart) { IsBackground = true }.Start();
                 }
             }
             catch (IOException) { }
@@ -177,25 +220,28 @@ namespace Fiber.Stubs
                 && pack.SerialDev == serial;
         }
 
-        private byte[] Answer(ControlProtoHead head, byte[] area, Session session)
+        /// <summary>Over USB nothing is scrambled or encrypted</summary>
+        private byte[] Answer(ControlProtoHead head, byte[] area, Session session, bool usb, out bool restart)
         {
+            restart = false;
             if (area.Length < 4) return null;
             var enc = new Encrypting(serial, remoteCode, sysId);
+            if (!usb) enc.DescramblePacket(ref area);
             ushort crc = BitConverter.ToUInt16(area, area.Length - 2);
-            enc.DescramblePacket(ref area);
             if (crc != Crc.Kcrc16ft(0, area.Take(area.Length - 2).ToArray())) return null;
             byte[] payload = area.Skip(2).Take(area.Length - 4).ToArray();
 
             var group = (ControlGroups)(head.group_typepack & (byte)ControlGroups.all_groups);
-            if (group == ControlGroups.access_gr || group == ControlGroups.control_gr)
+            if (!usb && (group == ControlGroups.access_gr || group == ControlGroups.control_gr))
                 enc.DecryptBlock(ref payload);
             Reply reply;
             lock (panel) reply = Execute(head, group, payload, session);
-            return Frame(head, reply);
+            restart = reply.Restart;
+            return Frame(head, reply, usb);
         }
 
-        /// <summary>Reply frame: the request's header with kind and length, data area scrambled</summary>
-        private byte[] Frame(ControlProtoHead request, Reply reply)
+        /// <summary>Reply frame: the request's header with kind and length, data area scrambled but over USB</summary>
+        private byte[] Frame(ControlProtoHead request, Reply reply, bool usb)
         {
             var kind = reply.Error ? CGroupTypePack.resp_err_grt : CGroupTypePack.response_grt;
             var head = new ControlProtoHead
@@ -216,13 +262,13 @@ namespace Fiber.Stubs
             var area = new byte[head.data_len];
             reply.Data.CopyTo(area, 2);
             BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, area.Take(area.Length - 2).ToArray())).CopyTo(area, area.Length - 2);
-            new Encrypting(serial, remoteCode, sysId).ScramblePacket(ref area);
+            if (!usb) new Encrypting(serial, remoteCode, sysId).ScramblePacket(ref area);
             return raw.Concat(area).ToArray();
         }
 
         private static Reply Ok(byte[] data = null) => new Reply { Data = data ?? new byte[0] };
 
-        private static Reply Fail(ControlProtoError error) => new Reply { Error = true, Data = new[] { (byte)error, (byte)0 } };
+        private static Reply Fail(ControlProtoError error, byte specifics = 0) => new Reply { Error = true, Data = new[] { (byte)error, specifics } };
 
         private static byte[] Zeroed<T>() => new byte[Marshal.SizeOf(typeof(T))];
 
@@ -337,7 +383,7 @@ namespace Fiber.Stubs
         /// <summary>
         /// command = type &lt;&lt; 4 | cmd, type_param = partition, nmb_param = index in it. Partitions
         /// keep armed, arming type, locks and excluded zones (PartState); outputs are the bits of
-        /// one OutState, at the slot of the output block configured with that partition and index.
+        /// one OutState, at the board position of the output configured with that partition and index.
         /// </summary>
         private Reply Control(ControlProtoHead head)
         {
@@ -358,12 +404,14 @@ namespace Fiber.Stubs
                     if (cmd == (int)ControlCommandOutput.ocGetOutputState) return Ok(Serializer.ToRaw(outs));
                     if (cmd == (int)ControlCommandOutput.ocPutFunctionOutput) return Ok();
                     if (cmd > (int)ControlCommandOutput.ocOffTestOutput) return Fail(ControlProtoError.c_err_command);
-                    int slot = order.Where(k => k.type == CConfigTypeOP4M_1.cnfg_t_out).Select(k => blocks[k])
-                        .ToList().FindIndex(b => BitConverter.ToUInt16(b, 0) == Const.ID_OUTPUT && b[2] == part && b[3] == nmb);
-                    if (slot < 0) return Fail(ControlProtoError.c_err_nmb_param);
+                    byte[] output = order.Where(k => k.type == CConfigTypeOP4M_1.cnfg_t_out).Select(k => blocks[k])
+                        .FirstOrDefault(b => BitConverter.ToUInt16(b, 0) == Const.ID_OUTPUT && b[2] == part && b[3] == nmb);
+                    if (output == null) return Fail(ControlProtoError.c_err_nmb_param);
+                    // Бит выхода на плате: модуль × 8 + номер в модуле, у радиовыхода - адрес - 1 (как читает программа)
+                    int bit = (output[5] >> 1 & 1) == 0 ? output[6] * 8 + output[7] : output[6] - 1;
                     // Включение: activate, on, test on; выключение: deactivate, off, test off
-                    if (cmd == 0 || cmd == 2 || cmd == 6) outs.statuses |= 1u << slot;
-                    else outs.statuses &= ~(1u << slot);
+                    if (cmd == 0 || cmd == 2 || cmd == 6) outs.statuses |= 1u << bit;
+                    else outs.statuses &= ~(1u << bit);
                     return Ok();
                 case ControlTypes.etZone:
                     switch ((ControlCommandZone)cmd)
@@ -476,26 +524,31 @@ namespace Fiber.Stubs
 
         /// <summary>
         /// command = sub &lt;&lt; 4 | module, sub 0/4/8/12 read as command &gt;&gt; 6: info, block write,
-        /// control, local target. The status counts the bytes taken since the last target.
+        /// control, local target. Blocks are kept by page (type_param high byte, nmb_param low);
+        /// the file announces its size in its first page (NumPages × PageSize). The check and the
+        /// install refuse a file that is not whole; the install restarts the panel with the file's
+        /// software version. The factory reset restarts it with its store as it started.
         /// </summary>
         private Reply Update(ControlProtoHead head, byte[] payload)
         {
             if ((head.command >> 4) % 4 != 0) return Fail(ControlProtoError.c_err_command);
+            int received = updatePages.Values.Sum(p => p.Length);
+            BskFirstPage file = updatePages.TryGetValue(0, out byte[] first) && first.Length == MaxUpdateBlock ? Serializer.FromRaw<BskFirstPage>(first) : null;
+            bool whole = file != null && received == file.NumPages * file.PageSize;
             switch ((CUpdateComm)(head.command >> 6))
             {
                 case CUpdateComm.cmd_update_info_rd:
                     switch ((CUpdateInfoType)head.type_param)
                     {
-                        case CUpdateInfoType.ud_i_dev_s_vers_rd: return Ok(BitConverter.GetBytes(SoftVersion));
+                        case CUpdateInfoType.ud_i_dev_s_vers_rd: return Ok(BitConverter.GetBytes(softVersion));
                         case CUpdateInfoType.ud_i_dev_h_vers_rd: return Ok(BitConverter.GetBytes(HardVersion));
                         case CUpdateInfoType.ud_i_boot_properties_rd:
-                            return Ok(Serializer.ToRaw(new FwbskProperties { size = (uint)updateBytes, swVersion = SoftVersion, path = updateTarget }));
+                            return Ok(Serializer.ToRaw(new FwbskProperties { size = (uint)received, swVersion = file?.SoftwareVersion ?? 0, path = updateTarget }));
                         default: return Fail(ControlProtoError.c_err_type_param);
                     }
                 case CUpdateComm.cmd_update_block_wr:
                     if (payload.Length == 0 || payload.Length > MaxUpdateBlock) return Fail(ControlProtoError.c_err_data_len);
-                    updateBlocks++;
-                    updateBytes += payload.Length;
+                    updatePages[head.type_param << 8 | head.nmb_param] = payload;
                     return Ok();
                 case CUpdateComm.cmd_update_control:
                     switch ((CUpdateControlType)head.type_param)
@@ -503,28 +556,42 @@ namespace Fiber.Stubs
                         case CUpdateControlType.ud_c_get_stat_boot_load:
                             return Ok(Serializer.ToRaw(new FirmwareUpdateStatus
                             {
-                                bytesDownload = (uint)updateBytes,
-                                bytesTotal = (uint)updateBytes,
-                                softwareVersion = SoftVersion,
+                                bytesDownload = (uint)received,
+                                bytesTotal = file == null ? 0 : (uint)(file.NumPages * file.PageSize),
+                                softwareVersion = file?.SoftwareVersion ?? 0,
                                 filename = updateTarget.Concat(new byte[128 - TargetNameSize]).ToArray(),
-                                status = updateBlocks > 0 ? FirmwareLoadStatus.UPDSVC_RC__DOWNLOAD_COMPLETE : FirmwareLoadStatus.UPDSVC_RC__COMMON_ERR
+                                status = whole ? FirmwareLoadStatus.UPDSVC_RC__DOWNLOAD_COMPLETE
+                                    : received > 0 ? FirmwareLoadStatus.UPDSVC_RC__IN_PROGRESS : FirmwareLoadStatus.UPDSVC_RC__COMMON_ERR
                             }));
-                        case CUpdateControlType.ud_c_start_boot_load:
-                        case CUpdateControlType.ud_c_stop_boot_load:
-                        case CUpdateControlType.up_c_get_config_boot_load:
                         case CUpdateControlType.ud_c_boot_crc_check:
                         case CUpdateControlType.ud_c_start_update_dev:
-                        case CUpdateControlType.ud_c_init_dev: return Ok();
+                            if (!whole) return Fail(ControlProtoError.c_err_specif_update, (byte)ErrorUpdateSpecifics.incorrect_file_length);
+                            if ((CUpdateControlType)head.type_param == CUpdateControlType.ud_c_boot_crc_check) return Ok();
+                            identity.dev_soft_version = softVersion = file.SoftwareVersion;
+                            return new Reply { Data = new byte[0], Restart = true };
+                        case CUpdateControlType.ud_c_init_dev:
+                            FactoryStore();
+                            return new Reply { Data = new byte[0], Restart = true };
+                        case CUpdateControlType.ud_c_start_boot_load:
+                        case CUpdateControlType.ud_c_stop_boot_load:
+                        case CUpdateControlType.up_c_get_config_boot_load: return Ok();
                         default: return Fail(ControlProtoError.c_err_type_param);
                     }
                 case CUpdateComm.cmd_update_target_local:
                     if (payload.Length != TargetNameSize) return Fail(ControlProtoError.c_err_data_len);
                     updateTarget = payload;
-                    updateBlocks = updateBytes = 0;
+                    updatePages.Clear();
                     return Ok();
                 default:
                     return Fail(ControlProtoError.c_err_command);
             }
+        }
+
+        /// <summary>The store as the panel leaves the factory: every block zero</summary>
+        private void FactoryStore()
+        {
+            foreach (var key in order)
+                blocks[key] = new byte[blocks[key].Length];
         }
 
         #endregion

@@ -16,13 +16,15 @@ using Xunit;
 namespace Fiber.Tests
 {
     /// <summary>
-    /// The program's link to the panel: Tract over Client to the panel stand-in on 127.0.0.1,
-    /// the handshake, requests as Protocol builds them and replies through ReceivedDataParser.
+    /// The program's link to the panel: Tract over Client, or over USB through the LibUsbDotNet
+    /// stand-in, to the panel stand-in on 127.0.0.1, the handshake, requests as Protocol builds
+    /// them and replies through ReceivedDataParser.
     /// </summary>
     public class PanelLinkTests : IDisposable
     {
         private const uint Serial = 70001, Password = 1234, RemoteCode = 5555;
-        private readonly PanelServer panel = new PanelServer(0, Serial, Password, RemoteCode);
+        private const string UsbPortVariable = "USB_STANDIN_PORT";
+        private readonly PanelServer panel = new PanelServer(0, Serial, Password, RemoteCode, usbPort: 0);
         private readonly Tract road = Tract.Instance();
         private readonly Configuration conf = Configuration.Instance();
 
@@ -44,6 +46,7 @@ namespace Fiber.Tests
             CurrentDevice.serNmb = Serial;
             CurrentDevice.workPass = Password;
             CurrentDevice.remoteCode = RemoteCode;
+            Environment.SetEnvironmentVariable(UsbPortVariable, panel.UsbPort.ToString());
         }
 
         public void Dispose()
@@ -60,11 +63,15 @@ namespace Fiber.Tests
             conf.Header = header;
             conf.RespErrorCode = error;
             conf.Zone[1] = zone;
+            Environment.SetEnvironmentVariable(UsbPortVariable, null);
         }
 
-        [Fact]
-        public void ZoneWrittenThroughTheServerReadsBack()
+        [Theory]
+        [InlineData(ConnectType.Web)]
+        [InlineData(ConnectType.USB)]
+        public void ZoneWrittenToThePanelReadsBack(ConnectType link)
         {
+            CurrentDevice.CurCon = link;
             ConnectAndShakeHands();
             Assert.False(Exchange(Request.OpenSession()).isErrorPack);
 
@@ -104,14 +111,50 @@ namespace Fiber.Tests
         }
 
         [Fact]
-        public void UsbWithoutDeviceIsNotConnected()
+        public void ConnectionResultArrivesThroughTheCallersContext()
         {
-            CurrentDevice.CurCon = ConnectType.USB;
+            var context = new PostingContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                SynchronizationContext arrivedOn = null;
+                Action<bool, string> handler = (ok, text) => arrivedOn = SynchronizationContext.Current;
+                road.EventEndConnect += handler;
+                Assert.True(Connect().ok);
+                road.EventEndConnect -= handler;
+                Assert.Same(context, arrivedOn);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+            }
+        }
 
-            var (ok, text) = Connect();
+        [Fact]
+        public void FirmwareUploadEndsWithThePanelBackOnTheFilesVersion()
+        {
+            const ushort newVersion = 0x1300;
+            var header = new BskFirstPage { NumPages = 2, PageSize = 1032, SoftwareVersion = newVersion };
+            byte[][] file = { Serializer.ToRaw(header), new byte[1032] };
+            ConnectAndShakeHands();
+            Assert.False(Exchange(Request.OpenSession()).isErrorPack);
 
-            Assert.False(ok);
-            Assert.Equal(road.NoConnMessage, text);
+            Assert.False(Exchange(Request.Make(ControlGroups.update_gr, 12 << 4, 0, 0, new byte[64])).isErrorPack);
+            Assert.False(Exchange(Request.Make(ControlGroups.update_gr, 4 << 4, 0, 0, file[0])).isErrorPack);
+            Assert.True(Exchange(Request.Make(ControlGroups.update_gr, 8 << 4, (byte)CUpdateControlType.ud_c_boot_crc_check, 0)).isErrorPack);
+            Assert.False(Exchange(Request.Make(ControlGroups.update_gr, 4 << 4, 0, 1, file[1])).isErrorPack);
+            Assert.False(Exchange(Request.Make(ControlGroups.update_gr, 8 << 4, (byte)CUpdateControlType.ud_c_boot_crc_check, 0)).isErrorPack);
+
+            var back = new TaskCompletionSource<bool>();
+            Action<bool, string> handler = (ok, text) => back.TrySetResult(ok);
+            road.EventEndConnect += handler;
+            Assert.False(Exchange(Request.Make(ControlGroups.update_gr, 8 << 4, (byte)CUpdateControlType.ud_c_start_update_dev, 0)).isErrorPack);
+            Assert.True(back.Task.Wait(10000) && back.Task.Result, "the panel did not come back");
+            road.EventEndConnect -= handler;
+
+            Assert.False(Exchange(Request.OpenSession()).isErrorPack);
+            Exchange(Request.Make(ControlGroups.update_gr, 0, (byte)CUpdateInfoType.ud_i_dev_s_vers_rd, 0));
+            Assert.Equal(newVersion, BitConverter.ToUInt16(conf.data, 0));
         }
 
         [Fact]
@@ -144,7 +187,21 @@ namespace Fiber.Tests
         private void ConnectAndShakeHands()
         {
             Assert.True(Connect().ok);
-            Assert.True(road.WriteAwait(Serializer.ToRaw(RemoteServer.CreatePack(Serial, ServerCommand.Handshake))).Result);
+            if (CurrentDevice.CurCon == ConnectType.Web)
+                Assert.True(road.WriteAwait(Serializer.ToRaw(RemoteServer.CreatePack(Serial, ServerCommand.Handshake))).Result);
+        }
+
+        /// <summary>Runs what is posted on a pool thread that has this context, as a window's thread has its own</summary>
+        private class PostingContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    SetSynchronizationContext(this);
+                    d(state);
+                });
+            }
         }
 
         /// <summary>One request and its reply, as Protocol.Communicate sends and parses them</summary>
