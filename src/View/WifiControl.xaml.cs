@@ -65,6 +65,12 @@ namespace Fiber.View
         {
         }
 
+        private void PassCode_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // A PasswordBox cannot be bound, so its text is handed to the Wi-Fi item here.
+            if (DataContext is ConfiguratorViewModel vm) vm.WiFi.Password = PassCode.Password;
+        }
+
         // Обработка выбора соединения
         private void WifiNetCollection_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
