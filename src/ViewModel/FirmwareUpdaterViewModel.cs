@@ -718,9 +718,8 @@ namespace Fiber.ViewModel
             set
             {
                 indSrcForGettingFrimware = value;
-                // Only the file source (0) replaces the workspace control here. Other values keep
-                // the current one.
                 if (value == 0) FirmwareWorkspace = new FromFileControl();
+                if (value == 1) FirmwareWorkspace = new FromServerControl();
                 OnPropertyChanged("IndSrcForGettingFrimware");
             }
         }
