@@ -75,6 +75,19 @@ namespace Fiber.View
             }
         }
 
+        /// <summary>
+        /// Напряжения: ModPolling polls only while Refresh is on, and its ModTechControl is on the
+        /// state tab, which keeps polling because Refresh is already on.
+        /// </summary>
+        private void TechButton_Click(object sender, RoutedEventArgs e)
+        {
+            Fiber.ViewModel.ConfiguratorViewModel vm = (Fiber.ViewModel.ConfiguratorViewModel)DataContext;
+            vm.SelectedMainMod.Tech.Refresh = true;
+            MainTab.SelectedIndex = 1;
+            if (vm.ModMainTechInf.CanExecute)
+                vm.ModMainTechInf.DoExecute(false);
+        }
+
         private void ListBoxMod_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             System.Windows.Controls.ListBox lbx = sender as System.Windows.Controls.ListBox;

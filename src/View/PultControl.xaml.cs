@@ -42,8 +42,8 @@ namespace Fiber.View
             ConfiguratorViewModel vm = (ConfiguratorViewModel)DataContext;
             if (vm != null)
             {
-                if (vm.ModInf.CanExecute)
-                    vm.ModInf.DoExecute(null);
+                if (vm.PultInf.CanExecute)
+                    vm.PultInf.DoExecute(null);
             }
         }
         #endregion

@@ -35,7 +35,7 @@ namespace Fiber.ViewModel
                     // Conf.data holds the reply of the read that just succeeded, so it is parsed
                     // only on success.
                     var temp = Serializer.FromRaw<ALLidentificators>(Conf.data);
-                    PieceParser.InfoItself();
+                    PieceParser.InfoItself(temp, SelectedInf);
                 }
             }
             catch (Exception ex)
@@ -52,7 +52,7 @@ namespace Fiber.ViewModel
             if (await Task.Factory.StartNew(() => proto.ReadIdent()))
             {
                 var temp = Serializer.FromRaw<ALLidentificators>(Conf.data);
-                PieceParser.InfoItself();
+                PieceParser.InfoItself(temp, SelectedInf);
             }
         }
 
@@ -159,8 +159,10 @@ namespace Fiber.ViewModel
                 BusyFrameContent = "Запрос...";
                 BusyFrameSmallContent = "";
 
-                await PollingParser(() =>
-                    proto.TechDevices(CTechnoExctModRdType.com_tech_rd_techno_l_pult, (byte)indexDevice));
+                if (!await PollingParser(() =>
+                    proto.TechDevices(CTechnoExctModRdType.com_tech_rd_techno_l_pult, (byte)indexDevice))) return;
+
+                new OpenWindow<PultStatus>().Replace(Serializer.FromRaw<ModTechnoState>(Conf.data));
             }
             catch (Exception ex)
             {
@@ -188,7 +190,28 @@ namespace Fiber.ViewModel
             // Parsed only after PollingParser reports success, so Conf.data holds the panel
             // identifier reply.
             var temp = Serializer.FromRaw<ALLidentificators>(Conf.data);
-            PieceParser.InfoPult();
+            PieceParser.InfoPult(temp, SelectedPult.Inf);
+        }
+
+        /// <summary>
+        /// Опросить идентификатор модуля
+        /// </summary>
+        private async void ReadModIdent()
+        {
+            // SelectedModId counts from one, the protocol from zero.
+            int nmb = SelectedModId;
+            if (nmb == -1) return;
+            nmb--;
+
+            if (!await Task.Factory.StartNew(() => proto.ReadIdentMod((byte)nmb))) return;
+
+            BusyFrame = true;
+            BusyFrameContent = "Запрос...";
+            BusyFrameSmallContent = "";
+
+            if (!await PollingParser(() => proto.ReadIdentMod((byte)nmb))) return;
+
+            PieceParser.InfoMod(Serializer.FromRaw<ALLidentificators>(Conf.data), SelectedInf);
         }
 
         /// <summary>

@@ -539,7 +539,7 @@ namespace Fiber.ViewModel
 
         public Command ModInf
         {
-            get { return modInf ?? (modInf = new Command(obj => ReadPultIdent(), true)); }
+            get { return modInf ?? (modInf = new Command(obj => ReadModIdent(), true)); }
         }
 
         public Command MainModInf

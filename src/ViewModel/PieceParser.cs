@@ -198,21 +198,26 @@ namespace Fiber.ViewModel
 
         //--------------------------------------------------------------------------info
 
-        public static void InfoItself()
+        /// <summary>
+        /// Puts an identification just read into the InfItem a view shows, converted as InfSync
+        /// converts the panel's own.
+        /// </summary>
+        public static void InfoItself(ALLidentificators ident, InfItem inf)
         {
-            
+            inf.Software = Service.Aux.ParseSoftVersion(ident.dev_soft_version);
+            inf.Serial = System.Text.Encoding.Default.GetString(ident.serial_nmb).Trim(new[] { '\0' });
+            inf.NameDevice = System.Text.Encoding.Default.GetString(ident.symb_name_device).Trim(new[] { '\0' });
+            inf.Hardware = Service.Aux.ParseHardVersion(ident.dev_hard_version);
         }
 
-        public static void InfoMod()
+        public static void InfoMod(ALLidentificators ident, InfItem inf)
         {
-            
-
+            InfoItself(ident, inf);
         }
 
-        public static void InfoPult()
+        public static void InfoPult(ALLidentificators ident, InfItem inf)
         {
-            
-
+            InfoItself(ident, inf);
         }
 
         public static void WrlsMasterItem(WrlsMasterItem master, LadogaRKNetParametrs ladoga, LadogaRKAddNetParametrs ladogaAdd)
