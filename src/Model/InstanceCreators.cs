@@ -809,6 +809,9 @@ namespace Fiber.Model
                     case Blocks.Mod:
                         controls.TryGetValue("mod", out curConrol);
                         break;
+                    case Blocks.Pult:
+                        controls.TryGetValue("pult", out curConrol);
+                        break;
                     case Blocks.Gsm:
                         controls.TryGetValue("gsm", out curConrol);
                         break;

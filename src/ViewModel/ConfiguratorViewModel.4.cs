@@ -207,6 +207,7 @@ namespace Fiber.ViewModel
             uc.Add("ms", new MSControl());
             uc.Add("wrls", new WrlsControl());
             uc.Add("mod", new ModControl());
+            uc.Add("pult", new PultControl());
             uc.Add("wifi", new WifiControl());
             return uc;
         }
