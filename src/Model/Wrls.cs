@@ -58,6 +58,7 @@ namespace Fiber.Model
                     manufactInd = value;
                     OnPropertyChanged("ManufactInd");
                     OnPropertyChanged("ShowWrlsSensCommands");
+                    OnPropertyChanged("ShowLadogaCommands");
                 }
             }
         }
@@ -184,6 +185,18 @@ namespace Fiber.Model
                     default:
                         return Visibility.Visible;
                 }
+            }
+        }
+        /// <summary>
+        /// The sensor indication and state and the station version send CommandLadogaRK codes,
+        /// which mean other commands to Astra-M.
+        /// </summary>
+        public Visibility ShowLadogaCommands
+        {
+            get
+            {
+                bool ladoga = (WirelessType)manufactInd == WirelessType.LadogaRK || (WirelessType)manufactInd == WirelessType.LadogaRKI;
+                return ladoga ? Visibility.Visible : Visibility.Collapsed;
             }
         }
     }

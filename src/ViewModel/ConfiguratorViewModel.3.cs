@@ -155,10 +155,10 @@ namespace Fiber.ViewModel
                     ReadCurrentSheetAsync();
                     break;
                 case Fiber.ModelRaw.WirelessType.LadogaRK:
-                    WrlsMasterAddLadogaRKAsync();
+                    ReadWrlsMasterNetParamAsync();
                     break;
                 case Fiber.ModelRaw.WirelessType.LadogaRKI:
-                    WrlsMasterAddLadogaRKAsync();
+                    ReadWrlsMasterNetParamAsync();
                     break;
             }
         }
