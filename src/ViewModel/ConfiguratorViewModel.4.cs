@@ -398,14 +398,17 @@ namespace Fiber.ViewModel
 
         /// <summary>
         /// The stored list is replaced as a whole, so entries removed in the UI are also removed
-        /// from the settings. Nothing is saved if the store was never initialised.
+        /// from the settings; the server first in the settings, the one chosen in the settings
+        /// window, stays first. Nothing is saved if the store was never initialised.
         /// </summary>
         private void SaveServersStore()
         {
             if (ServersStore != null)
             {
+                var chosen = Settings.Default.Servers.Cast<string>().Take(1);
+                var servers = chosen.Concat(ServersStore.Except(chosen)).Take(5).ToArray();
                 Settings.Default.Servers.Clear();
-                Settings.Default.Servers.AddRange(ServersStore.ToArray());
+                Settings.Default.Servers.AddRange(servers);
                 Settings.Default.Save();
             }
         }
