@@ -53,7 +53,7 @@ namespace Fiber.ViewModel
             // raise them.
             ResetBlockEvent.Handler = new ResetBlockEvent.callbackEvent((new ResetConfRaw()).ResetRawBlock);
             SetDevEvent.Handler = new SetDevEvent.callbackEvent(SetDev);
-            // The protocol callbacks are subscribed before Road.Connect and ReadAllConfig, so
+            // The protocol callbacks are subscribed before Road.Connect and LoadConfiguration, so
             // status, progress and async start or finish raised during the first read reach the
             // status bar and CancelAsync.
             proto.StoreInterface += FromUI;
@@ -88,7 +88,7 @@ namespace Fiber.ViewModel
             SelectedUserAccount = new CurrentUserAccount();
 
             // The device type stored in the configuration builds the controls and collections
-            // before the first read. ReadAllConfig runs only when a channel is already known;
+            // before the first read. LoadConfiguration runs only when a channel is already known;
             // otherwise the model stays as built and nothing is read from the panel.
             SetDev(Constants.intToDeviceType(Conf.Info.code_device));
 
