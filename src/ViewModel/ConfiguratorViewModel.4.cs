@@ -53,7 +53,7 @@ namespace Fiber.ViewModel
             // raise them.
             ResetBlockEvent.Handler = new ResetBlockEvent.callbackEvent((new ResetConfRaw()).ResetRawBlock);
             SetDevEvent.Handler = new SetDevEvent.callbackEvent(SetDev);
-            // The protocol callbacks are subscribed before Road.Connect and ReadAllConfig, so
+            // The protocol callbacks are subscribed before Road.Connect and LoadConfiguration, so
             // status, progress and async start or finish raised during the first read reach the
             // status bar and CancelAsync.
             proto.StoreInterface += FromUI;
@@ -88,7 +88,7 @@ namespace Fiber.ViewModel
             SelectedUserAccount = new CurrentUserAccount();
 
             // The device type stored in the configuration builds the controls and collections
-            // before the first read. ReadAllConfig runs only when a channel is already known;
+            // before the first read. LoadConfiguration runs only when a channel is already known;
             // otherwise the model stays as built and nothing is read from the panel.
             SetDev(Constants.intToDeviceType(Conf.Info.code_device));
 
@@ -207,6 +207,7 @@ namespace Fiber.ViewModel
             uc.Add("ms", new MSControl());
             uc.Add("wrls", new WrlsControl());
             uc.Add("mod", new ModControl());
+            uc.Add("pult", new PultControl());
             uc.Add("wifi", new WifiControl());
             return uc;
         }
@@ -397,14 +398,17 @@ namespace Fiber.ViewModel
 
         /// <summary>
         /// The stored list is replaced as a whole, so entries removed in the UI are also removed
-        /// from the settings. Nothing is saved if the store was never initialised.
+        /// from the settings; the server first in the settings, the one chosen in the settings
+        /// window, stays first. Nothing is saved if the store was never initialised.
         /// </summary>
         private void SaveServersStore()
         {
             if (ServersStore != null)
             {
+                var chosen = Settings.Default.Servers.Cast<string>().Take(1);
+                var servers = chosen.Concat(ServersStore.Except(chosen)).Take(5).ToArray();
                 Settings.Default.Servers.Clear();
-                Settings.Default.Servers.AddRange(ServersStore.ToArray());
+                Settings.Default.Servers.AddRange(servers);
                 Settings.Default.Save();
             }
         }
@@ -539,7 +543,7 @@ namespace Fiber.ViewModel
 
         public Command ModInf
         {
-            get { return modInf ?? (modInf = new Command(obj => ReadPultIdent(), true)); }
+            get { return modInf ?? (modInf = new Command(obj => ReadModIdent(), true)); }
         }
 
         public Command MainModInf
