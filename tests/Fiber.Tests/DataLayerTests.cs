@@ -140,7 +140,7 @@ namespace Fiber.Tests
         public void KeypadIdentificationIsShownInTheKeypadsInf()
         {
             var ident = new ALLidentificators { dev_soft_version = 0x1203, dev_hard_version = 0x01470002 };
-            System.Text.Encoding.ASCII.GetBytes("SKS-10").CopyTo(ident.symb_name_device, 0);
+            System.Text.Encoding.ASCII.GetBytes("Keypad").CopyTo(ident.symb_name_device, 0);
             System.Text.Encoding.ASCII.GetBytes("4711").CopyTo(ident.serial_nmb, 0);
             new ReceivedDataParser().ParsePage(Page(1, ControlGroups.identif_gr, 2, 0, 1, Serializer.ToRaw(ident)), Request(ControlGroups.identif_gr));
             var keypad = new PultItem { Inf = new InfItem() };
@@ -148,7 +148,7 @@ namespace Fiber.Tests
             Fiber.ViewModel.PieceParser.InfoPult(Serializer.FromRaw<ALLidentificators>(Conf.data), keypad.Inf);
 
             var inf = keypad.Inf;
-            Assert.Equal(new[] { "SKS-10", "4711", "1.2.0.3", "1.2.71" }, new[] { inf.NameDevice, inf.Serial, inf.Software, inf.Hardware });
+            Assert.Equal(new[] { "Keypad", "4711", "1.2.0.3", "1.2.71" }, new[] { inf.NameDevice, inf.Serial, inf.Software, inf.Hardware });
         }
     }
 }
