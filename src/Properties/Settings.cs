@@ -1,6 +1,8 @@
 //------------------------------------------------------------------------------
 // Настройки программы (пользовательские; значения по умолчанию также в App.config)
 //------------------------------------------------------------------------------
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Fiber.Properties
 {
@@ -122,6 +124,19 @@ namespace Fiber.Properties
         {
             get { return ((bool)(this["Logging"])); }
             set { this["Logging"] = value; }
+        }
+
+        /// <summary>
+        /// Rewrites Servers from a window's list and saves: the server first in the settings, the
+        /// one chosen in the settings window, stays first, and the first 5 are kept.
+        /// </summary>
+        public void SaveServers(IEnumerable<string> store)
+        {
+            var chosen = Servers.Cast<string>().Take(1);
+            var servers = chosen.Concat(store.Except(chosen)).Take(5).ToArray();
+            Servers.Clear();
+            Servers.AddRange(servers);
+            Save();
         }
     }
 }

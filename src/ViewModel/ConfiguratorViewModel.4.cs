@@ -404,13 +404,7 @@ namespace Fiber.ViewModel
         private void SaveServersStore()
         {
             if (ServersStore != null)
-            {
-                var chosen = Settings.Default.Servers.Cast<string>().Take(1);
-                var servers = chosen.Concat(ServersStore.Except(chosen)).Take(5).ToArray();
-                Settings.Default.Servers.Clear();
-                Settings.Default.Servers.AddRange(servers);
-                Settings.Default.Save();
-            }
+                Settings.Default.SaveServers(ServersStore);
         }
 
         private bool MSFilterAccept(int mask, int eventGroup)

@@ -159,13 +159,9 @@ namespace Fiber.ViewModel
 		private void SaveServersStore()
 		{
 			if (ServersStore == null) { return; }
-			// The stored list is cleared and rewritten from ServersStore; the server first in the
-			// settings, the one chosen in the settings window, stays first.
-			var chosen = Properties.Settings.Default.Servers.Cast<string>().Take(1);
-			var servers = chosen.Concat(ServersStore.Except(chosen)).Take(5).ToArray();
-			Properties.Settings.Default.Servers.Clear(); 	//Чтобы не было дублей
-			Properties.Settings.Default.Servers.AddRange(servers);
-			Properties.Settings.Default.Save();
+			// The stored list is rewritten from ServersStore; the server first in the settings,
+			// the one chosen in the settings window, stays first.
+			Properties.Settings.Default.SaveServers(ServersStore);
 		}
 	
 
