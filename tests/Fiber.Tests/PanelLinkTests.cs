@@ -229,19 +229,20 @@ namespace Fiber.Tests
         public static byte[] Make(ControlGroups group, byte command, byte type, byte nmb, byte[] payload = null)
         {
             payload = (byte[])(payload ?? new byte[0]).Clone();
-            var proto = new Protocol();
-            typeof(Protocol).GetMethod("AddComm", Flags).Invoke(proto, new object[]
-                { 0u, (byte)0, group, command, type, nmb, (ushort)payload.Length, payload });
-            return (byte[])((Queue)typeof(Protocol).GetField("CommandQueue", Flags).GetValue(proto)).Dequeue();
+            return Frames("AddComm", 0u, (byte)0, group, command, type, nmb, (ushort)payload.Length, payload).Single();
         }
 
-        /// <summary>The requests a Protocol method queues, read back by the parser as the panel reads them</summary>
+        /// <summary>The headers of the requests a Protocol method queues</summary>
         public static ControlProtoHead[] Queued(string method, params object[] args)
+        {
+            return Frames(method, args).Select(Serializer.FromRaw<ControlProtoHead>).ToArray();
+        }
+
+        private static byte[][] Frames(string method, params object[] args)
         {
             var proto = new Protocol();
             typeof(Protocol).GetMethod(method, Flags).Invoke(proto, args);
-            var queue = (Queue)typeof(Protocol).GetField("CommandQueue", Flags).GetValue(proto);
-            return queue.Cast<byte[]>().Select(Serializer.FromRaw<ControlProtoHead>).ToArray();
+            return ((Queue)typeof(Protocol).GetField("CommandQueue", Flags).GetValue(proto)).Cast<byte[]>().ToArray();
         }
 
         /// <summary>As Protocol.AccessOpenSession: u32 password and 4 zero bytes</summary>
