@@ -405,6 +405,8 @@ namespace Fiber.Model
 
                     Tech = new ModTechItem(),
 
+                    Inf = new InfItem(),
+
                     ModulTechItems = new ObservableCollection<CTechnoParamRecord>()
 
 

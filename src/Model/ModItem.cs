@@ -383,6 +383,12 @@ namespace Fiber.Model
 
         #region Tech
         private ModTechItem tech;
+        private InfItem inf;
+
+        /// <summary>
+        /// The module's own identification, as its «Информация» reads it.
+        /// </summary>
+        public InfItem Inf { get => inf; set { inf = value; OnPropertyChanged("Inf"); } }
 
         public ModTechItem Tech
         {

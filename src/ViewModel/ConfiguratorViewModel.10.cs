@@ -202,6 +202,7 @@ namespace Fiber.ViewModel
             int nmb = SelectedModId;
             if (nmb == -1) return;
             nmb--;
+            var mod = SelectedMod;
 
             if (!await Task.Factory.StartNew(() => proto.ReadIdentMod((byte)nmb))) return;
 
@@ -211,7 +212,7 @@ namespace Fiber.ViewModel
 
             if (!await PollingParser(() => proto.ReadIdentMod((byte)nmb))) return;
 
-            PieceParser.InfoMod(Serializer.FromRaw<ALLidentificators>(Conf.data), SelectedInf);
+            PieceParser.InfoMod(Serializer.FromRaw<ALLidentificators>(Conf.data), mod.Inf);
         }
 
         /// <summary>
