@@ -88,6 +88,20 @@ namespace Fiber.Tests
         }
 
         [Fact]
+        public void ArmedPartitionReadsBackArmed()
+        {
+            // As Protocol.RulingPart sends them: partition command type 9, partition 1 as index 0.
+            ConnectAndShakeHands();
+            Assert.False(Exchange(Request.OpenSession()).isErrorPack);
+
+            Assert.False(Exchange(Request.Make(ControlGroups.control_gr, 9 << 4 | (byte)ControlCommandPart.pcArmPartition, 0, 1)).isErrorPack);
+            Exchange(Request.Make(ControlGroups.control_gr, 9 << 4 | (byte)ControlCommandPart.pcGetPartitionState, 0, 0));
+
+            // Bit 0 of pack1 is what PieceParser.PartState shows as armed.
+            Assert.Equal(1, Serializer.FromRaw<PartState>(conf.data).pack1 & 1);
+        }
+
+        [Fact]
         public void WrongPanelPasswordIsRefused()
         {
             ConnectAndShakeHands();

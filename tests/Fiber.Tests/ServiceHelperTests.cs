@@ -44,6 +44,23 @@ namespace Fiber.Tests
         }
 
         [Fact]
+        public void ConfigurationCheckRefusesUsersWithoutAnAdministratorOrOnAnInactivePartition()
+        {
+            var parts = new ItemObservableCollection<PartItem> { new PartItem { TitleInd = "1", Active = true }, new PartItem { TitleInd = "2" } };
+            var users = creators.UserCollectionCreator(noItem);
+            users[0].Active = true;
+
+            VerificatonArg refused = new Verification().CheckUser(users, parts);
+            Assert.False(refused.result);
+            Assert.Equal(new[] { " Нет ни одного пользователя с правами администратора ! " }, refused.messages);
+
+            users[0].LevelKBInd = (int)LevelAccessView.Admin;
+            Assert.True(new Verification().CheckUser(users, parts).result);
+            users[0].Part = 2;
+            Assert.Equal(new[] { "Активный пользователь 1 ссылается на неактивный раздел 2 (ключи)" }, new Verification().CheckUser(users, parts).messages);
+        }
+
+        [Fact]
         public void OverlapNamesTheUserHoldingTheKeyAndNoneForAFreeKey()
         {
             var users = creators.UserCollectionCreator(noItem);

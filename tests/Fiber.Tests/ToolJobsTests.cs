@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading.Tasks;
 using Fiber.ControllerRaw;
 using Fiber.Model;
 using Fiber.ModelRaw;
@@ -12,8 +16,9 @@ using Xunit;
 namespace Fiber.Tests
 {
     /// <summary>
-    /// The journal and the firmware check, below their windows. Protocol names WPF types, so the
-    /// journal's reading stops at the table that ReadEntireJournal builds with GetJrn.
+    /// The journal, the firmware check, the program update's history and the settings, below
+    /// their windows. Protocol names WPF types, so the journal's reading stops at the table that
+    /// ReadEntireJournal builds with GetJrn.
     /// </summary>
     public class ToolJobsTests
     {
@@ -83,6 +88,60 @@ namespace Fiber.Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ChangeHistoryComesFromTheUpdateServer()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/update/";
+            free.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            string saved = Properties.Settings.Default.UpdateUrl;
+            Properties.Settings.Default.UpdateUrl = url;
+            var history = new TaskCompletionSource<string>();
+            var check = new CheckVersion();
+            check.HistoryAvailable += text => history.TrySetResult(text);
+            try
+            {
+                check.LoadHistory();
+                Task<HttpListenerContext> request = server.GetContextAsync();
+                Assert.True(request.Wait(5000), "no request");
+                Assert.Equal("/update/history.txt", request.Result.Request.Url.AbsolutePath);
+                byte[] body = System.Text.Encoding.UTF8.GetBytes("1.2.1.0: новое");
+                request.Result.Response.OutputStream.Write(body, 0, body.Length);
+                request.Result.Response.Close();
+
+                Assert.True(history.Task.Wait(5000), "no history");
+                Assert.Equal("1.2.1.0: новое", history.Task.Result);
+            }
+            finally
+            {
+                server.Close();
+                Properties.Settings.Default.UpdateUrl = saved;
+                File.Delete(AppDomain.CurrentDomain.BaseDirectory + "history.txt");
+            }
+        }
+
+        [Fact]
+        public void ClosingAWindowKeepsTheChosenServerFirstAndFiveInAll()
+        {
+            var settings = Properties.Settings.Default;
+            StringCollection saved = settings.Servers;
+            settings.Servers = new StringCollection { "chosen", "old" };
+            try
+            {
+                settings.SaveServers(new[] { "a", "chosen", "b", "a", "c", "d", "e" });
+                Assert.Equal(new[] { "chosen", "a", "b", "c", "d" }, settings.Servers.Cast<string>());
+            }
+            finally
+            {
+                settings.Servers = saved;
+                settings.Save();
             }
         }
     }
