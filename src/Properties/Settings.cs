@@ -96,6 +96,7 @@ namespace Fiber.Properties
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\r\n  <string>127.0.0.1</string>\r\n</ArrayOfString>")]
         public global::System.Collections.Specialized.StringCollection Servers
         {
             get { return ((global::System.Collections.Specialized.StringCollection)(this["Servers"])); }
