@@ -97,8 +97,8 @@ namespace Fiber.ControllerRaw
                         Byte.TryParse(output.LocationFirstItem,out addr);
                         Conf.Out[i].OutAddrWireless = addr;
                     }
-                    // These bits are only ORed in, so bits already set in the raw block are not
-                    // cleared here.
+                    // Mask 0xE3 clears bits 2-4 before the second location index is ORed in.
+                    Conf.Out[i].outPack &= 0xE3;
                     Conf.Out[i].outPack |= (byte)(output.LocationSecondIndex << 2);
                 }
 
