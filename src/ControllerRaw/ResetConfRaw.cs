@@ -248,6 +248,7 @@ namespace Fiber.ControllerRaw
                     InitTabLoop();
                     InitTabUsers();
                     InitTabRemote();
+                    InitTabOther();
                     InitTabOut();
                     InitTabPart();
                     InitTabMS();
