@@ -110,6 +110,12 @@ namespace Fiber.ControllerRaw
 					break;
 
 				case LoopType.LoopTechno: // техно
+					if (sh.ShPreTypeInd != 0)
+					{
+						Conf.GuardDoubl = Serializer.FromRaw<GuardDoublConf>(Conf.LoopUnion[no]);
+						RetreiveDouble(sh);
+						break;
+					}
 					Conf.Tech = Serializer.FromRaw<TechnoConf>(Conf.LoopUnion[no]);
 
 					sh.BotThrSingle = Conf.Tech.GSinglLoopThrLo.ToString(); // нижн порог ШС (2 байта)
@@ -225,7 +231,7 @@ namespace Fiber.ControllerRaw
 						} else
 						{
 							// A techno loop with a non-zero subtype is saved in the double-sensor
-							// layout, but Get always reads techno loops as TechnoConf.
+							// layout, and Get reads it back the same way.
 							CalcDouble(sh);
 							Conf.LoopUnion[no] = Serializer.ToRaw(Conf.GuardDoubl); // копия структуры в сырые данные
 						}
