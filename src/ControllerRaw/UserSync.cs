@@ -183,7 +183,7 @@ namespace Fiber.ControllerRaw
 				}
 
 				// --- Наборное поле (чекбоксы) ---
-				Conf.User[no].pack1 &= 0b1111_0000_0000_0000;
+				Conf.User[no].pack1 &= 0b1110_0000_0000_0000;
 				Conf.User[no].pack1 |= (ushort)(user.TypeON - 1); // [0:1] режим постановки / снятия
 				Conf.User[no].pack1 |= (ushort)((user.Part - 1) << 2); // [2:6] раздел для управления 
 				Conf.User[no].pack1 |= (ushort)((user.Group - 1) << 7); // [7:9] код группы постановки
