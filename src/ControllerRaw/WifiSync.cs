@@ -30,9 +30,9 @@ namespace Fiber.ControllerRaw
         {
             wifi.WifiSsid = Conf.Wifi.AccessPoint;
             wifi.Password = Conf.Wifi.Password;
-            // Dhcp is copied into IsStaticIP unchanged, in both directions; Put writes the same
+            // Dhcp is copied into IsStaticIP negated, in both directions; Put writes the same
             // flag back, so the pair stays consistent.
-            wifi.IsStaticIP = Conf.Wifi.Dhcp;
+            wifi.IsStaticIP = (byte)(Conf.Wifi.Dhcp == 0 ? 1 : 0);
             wifi.IP = Conf.Wifi.IP;
             wifi.Gateway = Conf.Wifi.Gateway;
             wifi.NetMask = Conf.Wifi.Netmask;
@@ -47,7 +47,7 @@ namespace Fiber.ControllerRaw
             {
                 Conf.Wifi.AccessPoint = wifi.WifiSsid;
                 Conf.Wifi.Password = wifi.Password;
-                Conf.Wifi.Dhcp = wifi.IsStaticIP;
+                Conf.Wifi.Dhcp = (byte)(wifi.IsStaticIP == 0 ? 1 : 0);
                 Conf.Wifi.IP = wifi.IP;
                 Conf.Wifi.Gateway = wifi.Gateway;
                 Conf.Wifi.Netmask = wifi.NetMask;
