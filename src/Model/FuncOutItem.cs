@@ -35,7 +35,7 @@ namespace Fiber.Model
         // 6000 and at least 1; non-numeric text makes float.Parse throw FormatException.
         float timeOnOff = float.Parse(timeOnOut) + float.Parse(timeOffOut);
         float valFload = float.Parse(value);
-        if (valFload == 0) valFload = timeOnOff;
+        if (valFload == 0) { valFload = timeOnOff; value = valFload.ToString(); }
         if (valFload < timeOnOff) 
           throw new System.ArgumentException("Время работы не может быть меньше, чем сумма времени включения и времени выключения! ");
         else
