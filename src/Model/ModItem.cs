@@ -369,7 +369,7 @@ namespace Fiber.Model
 
                         break;
                     case Fiber.Service.ModuleType.SKS100:
-                        OutNames = OutNamesOP3T.Out1;
+                        OutNames = OutNamesSKS100.Out1;
                         break;
                     case Fiber.Service.ModuleType.OP4Ext:
                         OutNames = OutNamesОП4EXT.Out1;
