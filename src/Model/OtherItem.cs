@@ -17,7 +17,7 @@ namespace Fiber.Model
         public Visibility ShowRS485
         {
             get { return showRS485; }
-            set { showRS485 = Visibility.Collapsed; OnPropertyChanged("ShowRS485"); }
+            set { showRS485 = value; OnPropertyChanged("ShowRS485"); }
         }
 
         ObservableCollection<string> typeRs485Items;
