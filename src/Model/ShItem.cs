@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using Fiber.Service;
 
 namespace Fiber.Model
@@ -269,7 +270,7 @@ namespace Fiber.Model
         }
         /// <summary>
         /// Accepts "Нет", a plain number of ohms, or a value ending in " кОм". The kilo-ohm form
-        /// drops the last four characters, turns '.' into ',' and multiplies by 1000, so "4.7 кОм"
+        /// drops the last four characters, turns ',' into '.' and multiplies by 1000, so "4.7 кОм"
         /// becomes 4700. That form is not rounded to hundreds, while plain input is truncated and
         /// rounded down. Unparsable text throws from Double.Parse and leaves the stored value
         /// unchanged.
@@ -297,10 +298,10 @@ namespace Fiber.Model
                         if(value.Length < 4)
                             return;
                         String tmp = value.Substring(0, value.Length - 4);
-                        // A comma is assumed to be the decimal separator, so this parse depends on
+                        // A point is used as the decimal separator, so this parse does not depend on
                         // the current culture.
-                        tmp = tmp.Replace('.', ',');
-                        r0Hand = (int)(Double.Parse(tmp) * 1000);
+                        tmp = tmp.Replace(',', '.');
+                        r0Hand = (int)(Double.Parse(tmp, CultureInfo.InvariantCulture) * 1000);
                     }
                     else
                     {
@@ -345,8 +346,8 @@ namespace Fiber.Model
                     if(value.Length < 4)
                         return;
                     String tmp = value.Substring(0, value.Length - 4);
-                    tmp = tmp.Replace('.', ',');
-                    r1Hand = (int)(Double.Parse(tmp) * 1000);
+                    tmp = tmp.Replace(',', '.');
+                    r1Hand = (int)(Double.Parse(tmp, CultureInfo.InvariantCulture) * 1000);
                 }
                 else
                 {
@@ -389,8 +390,8 @@ namespace Fiber.Model
                     if(value.Length < 4)
                         return;
                     String tmp = value.Substring(0, value.Length - 4);
-                    tmp = tmp.Replace('.', ',');
-                    r2Hand = (int)(Double.Parse(tmp) * 1000);
+                    tmp = tmp.Replace(',', '.');
+                    r2Hand = (int)(Double.Parse(tmp, CultureInfo.InvariantCulture) * 1000);
                 }
                 else
                 {
