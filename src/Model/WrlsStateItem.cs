@@ -317,9 +317,9 @@ namespace Fiber.Model
 		public bool Light
 		{
 			get { return light; }
-			// LightToolTip is not raised here, so a bound tooltip is not refreshed when Light
+			// LightToolTip is raised here, so a bound tooltip is refreshed when Light
 			// changes.
-			set { light = value; OnPropertyChanged("Light");}
+			set { light = value; OnPropertyChanged("Light"); OnPropertyChanged("LightToolTip"); }
 		}
 		public string LightToolTip
 		{
@@ -358,9 +358,9 @@ namespace Fiber.Model
 		public bool Recognition
 		{
 			get { return recognition; }
-			// RecognitionToolTip is not raised here, so a bound tooltip is not refreshed when
+			// RecognitionToolTip is raised here, so a bound tooltip is refreshed when
 			// Recognition changes.
-			set { recognition = value; OnPropertyChanged("Recognition"); }
+			set { recognition = value; OnPropertyChanged("Recognition"); OnPropertyChanged("RecognitionToolTip"); }
 		}
 		public string RecognitionToolTip
 		{
