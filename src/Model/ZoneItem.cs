@@ -101,10 +101,11 @@ namespace Fiber.Model
                     loopSetPP++;
                     numActiveLoopsCtr++;
                 }
-                // ShowLinkRemoveBut depends on the same count but is not reported here, so it is
-                // not refreshed by this call.
+                // ShowLinkRemoveBut depends on the same count, so it is reported here as well and
+                // refreshed by this call.
                 OnPropertyChanged("NumActiveLoops");
                 OnPropertyChanged("DontHasActiveLoops");
+                OnPropertyChanged("ShowLinkRemoveBut");
             }
         }
         public System.Windows.Visibility ShowLinkRemoveBut
