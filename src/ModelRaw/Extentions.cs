@@ -80,8 +80,8 @@ namespace Fiber.ModelRaw
 
         public bool GetActive(int Index)
         {
-            // Tests the two low bits of the sensor index byte, not the type bits.
-            return ((ZoneLoopConf[Index] & 3) != 0);
+            // Tests the type bits 8 to 9.
+            return (((ZoneLoopConf[Index] >> 8) & 3) != 0);
         }
     }
 
