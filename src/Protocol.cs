@@ -339,7 +339,7 @@ namespace Fiber
                 {
                     // After retries run out and maxCount is greater than 0, the user is asked
                     // whether to retry, except on Web, where the dialog only informs. The queue is
-                    // cleared without firing AsyncFinish, so listeners of AsyncStart get no
+                    // cleared after firing AsyncFinish, so listeners of AsyncStart get a
                     // matching finish on this path.
                     if (maxCount > 0)
                     {
@@ -362,6 +362,7 @@ namespace Fiber
                         // Answering yes restarts the exchange with attemptsCount still at its
                         // maximum, so the next timeout goes straight back to this dialog.
                         if (answer == true) return Communicate();
+                        AsyncFinish?.Invoke();
                         attemptsCount = 0;
                         CommandQueue.Clear();
                         currentCount = 0;
@@ -1227,9 +1228,9 @@ namespace Fiber
                     ReadItem(0, CurrentDevice.MaxPart, CConfigTypeOP4M_1.cnfg_t_part);
                     break;
                 case Blocks.Users:
-                    // This reads indices 1 to MaxUsers - 1, one fewer than the writers send (1 to
+                    // This reads indices 1 to MaxUsers, the same range the writers send (1 to
                     // MaxUsers).
-                    ReadItem(1, CurrentDevice.MaxUsers, CConfigTypeOP4M_1.cnfg_t_user_prof);
+                    ReadItem(1, CurrentDevice.MaxUsers + 1, CConfigTypeOP4M_1.cnfg_t_user_prof);
                     break;
                 case Blocks.Sh:
                     ReadItem(0, CurrentDevice.MaxLocalLoops, CConfigTypeOP4M_1.cnfg_t_loop_local);
