@@ -23,7 +23,7 @@ namespace Fiber.Service
                         int n = 0;
                         for (int i = 0; i < name.Length; i++)
                         {
-                            if (name[i] >= 'a' && name[i] <= 'z')
+                            if ((name[i] >= 'a' && name[i] <= 'z') || (name[i] >= 'A' && name[i] <= 'Z') || (name[i] >= '0' && name[i] <= '9'))
                             {
                             }
                             else if (name[i] == '-' && i > 0)
