@@ -50,7 +50,7 @@ namespace Fiber.View.ConfiguratorControls.Zone
                 if (win is AddLoopDlg)
                     win.Close();
             window = Args.Length == 0 ? new AddLoopDlg() : new AddLoopDlg(Args);
-            (window as AddLoopDlg)?.Show();
+            (window as Window)?.Show();
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Fiber.View.ConfiguratorControls.Zone
                 }
 
             window = Args.Length == 0 ? new AddLoopDlg() : new AddLoopDlg(Args);
-            (window as AddLoopDlg)?.Show();
+            (window as Window)?.Show();
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Fiber.View.ConfiguratorControls.Zone
                 }
 
             window = Args.Length == 0 ? new AddLoopDlg() : new AddLoopDlg(Args);
-            return (window as AddLoopDlg)?.ShowDialog();
+            return (window as Window)?.ShowDialog();
         }
 
         private void BtnDialogOk_Click(object sender, RoutedEventArgs e)
