@@ -237,8 +237,8 @@ namespace Fiber.View
                 // -10 cast to byte.
                 vm.RestoreTime = (byte) (timeRest.SelectedIndex*10);
                 vm.TimeOutControlIndex = (sbyte) timeOutCtrl.SelectedIndex;
-                // TimeOut is index*20 and does not follow the shifted values shown in the list.
-                vm.TimeOut = timeOutCtrl.SelectedIndex*20;
+                // TimeOut follows the minute values shown in the list: K/2 for item 0, then K+20*(index-1).
+                vm.TimeOut = timeOutCtrl.SelectedIndex == 0 ? GetMinTOtime()/2 : GetMinTOtime() + 20*(timeOutCtrl.SelectedIndex - 1);
             }
             catch (System.Exception ex)
             {
