@@ -100,6 +100,7 @@ namespace Fiber.View
 						CopyDirFiles(dirName + di + "\\", destName + di + "\\");
 					}
 					foreach (FileInfo file in firmwareFolder.GetFiles()) {
+						if (File.Exists(destName + file)) File.Delete(destName + file);
 						File.Move(dirName + file, destName + file);
 					}
 				}
