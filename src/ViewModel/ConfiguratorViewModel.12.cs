@@ -109,7 +109,8 @@ namespace Fiber.ViewModel
                             // Any failure stops polling and clears Refresh, so the toggle in the
                             // view shows that polling has stopped.
                             proto.Polling = false;
-                            SelectedMod.Tech.Refresh = false;
+                            if (SelectedMod != null)
+                                SelectedMod.Tech.Refresh = false;
                         }
 
                         repeatPolling = false;
@@ -117,7 +118,8 @@ namespace Fiber.ViewModel
                     else
                     {
                         proto.Polling = false;
-                        SelectedMod.Tech.Refresh = false;
+                        if (SelectedMod != null)
+                            SelectedMod.Tech.Refresh = false;
                     }
                 }
             }
@@ -398,21 +400,20 @@ namespace Fiber.ViewModel
                     }
                     else
                     {
-                        // The index written is the current virtual zone, which is taken as the one
-                        // being removed.
+                        // The index written is the slot of the zone being removed.
                         var success = await Task.Factory.StartNew(() =>
-                            proto.WriteCurrentSheet(Service.Blocks.Zone, (byte)CurrentVirtualPart.CurrentVirtualZone.RealIndex));
+                            proto.WriteCurrentSheet(Service.Blocks.Zone, (byte)virtualZone.RealIndex));
 
                         if (success)
                         {
                             //Отключаем прочие зоны
-                            spy.TurnOffBlockItemFromZero(SelectedBlock, (byte)CurrentVirtualPart.CurrentVirtualZone.RealIndex);
+                            spy.TurnOffBlockItemFromZero(SelectedBlock, (byte)virtualZone.RealIndex);
                         }
                         else ZoneCollection[virtualZone.RealIndex].Active = true;
 
-                        // The item is removed from the partition even when the write failed, while
-                        // the slot stays active.
-                        CurrentVirtualPart.VirtualZoneCollection.Remove(virtualZone);
+                        // The item is removed from the partition only when the write succeeded.
+                        if (success)
+                            CurrentVirtualPart.VirtualZoneCollection.Remove(virtualZone);
 
                         // Another zone is selected so the view does not keep the deleted one. It
                         // is null when the partition is empty.
