@@ -300,10 +300,10 @@ namespace Fiber.ViewModel
             }
             else
             {
-                // The written index is that of CurrentVirtualOut, not of currentModule.
-                if (await Task.Factory.StartNew(() => proto.WriteCurrentSheet(Blocks.Out, (byte) CurrentVirtualPart.CurrentVirtualOut.RealIndex)))
+                // The written index is that of the removed output, currentModule.
+                if (await Task.Factory.StartNew(() => proto.WriteCurrentSheet(Blocks.Out, (byte) currentModule.RealIndex)))
                 {
-                    spy.TurnOffBlockItemFromZero(SelectedBlock, (byte) CurrentVirtualPart.CurrentVirtualOut.RealIndex);
+                    spy.TurnOffBlockItemFromZero(SelectedBlock, (byte) currentModule.RealIndex);
                 }
                 else
                 {
