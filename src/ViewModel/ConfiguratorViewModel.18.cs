@@ -149,9 +149,9 @@ namespace Fiber.ViewModel
                     // matched no case.
                     UpdateNumSensCounter();
 
-                    // Clearing users, zones and outputs runs regardless of whether the controller
-                    // confirmed the delete, and the result is then written back.
-                    if (cleaningAfter)
+                    // Clearing users, zones and outputs runs only when the controller confirmed
+                    // the delete, and the result is then written back.
+                    if (cleaningAfter && resl)
                     {
                         new Cleaner().RemoveSensor(wrlsSensId.ToString(), UserCollection, ZoneCollection, OutCollection);
                         WriteConfiguration(false);
@@ -178,11 +178,11 @@ namespace Fiber.ViewModel
                 if (res2)
                 {
                     // The local sensor is removed by Conf.Header.type_param rather than by nmb,
-                    // and this method returns true even when the poll fails.
+                    // and this method returns the poll result.
                     DelSensorByID(Conf.Header.type_param);
                     Conf.LoopWrls[Conf.Header.type_param].SensID = 0;
                 }
-                return true;
+                return res2;
         }
     }
 }
