@@ -764,6 +764,7 @@ namespace Fiber.ViewModel
             // Detach, then attach, so each nested collection has exactly one subscription. This
             // runs on every item change and may see the same collections many times. A plain +=
             // would stack duplicate handlers, and one edit would then fire them repeatedly.
+            if (SelectedMS == null) return;
             SelectedMS.InterfaceFirstMSCollection.ItemPropertyChanged -= InterfaceFirstMSCollection_ItemPropertyChanged;
             SelectedMS.InterfaceSecondMSCollection.ItemPropertyChanged -= InterfaceSecondMSCollection_ItemPropertyChanged;
             SelectedMS.MSDataGridCollection.ItemPropertyChanged -= MSDataGridCollection_ItemPropertyChanged;
@@ -868,6 +869,7 @@ namespace Fiber.ViewModel
             }
 
             // Keep exactly one subscription on the selected user's collections on every change.
+            if (SelectedUser == null) return;
             SelectedUser.PartTypeOnCollection.ItemPropertyChanged -= UserPartTypeOnCollection_ItemPropertyChanged;
             SelectedUser.PartTypeOnCollection.ItemPropertyChanged += UserPartTypeOnCollection_ItemPropertyChanged;
 
