@@ -781,7 +781,8 @@ namespace Fiber.ViewModel
                                 if (itemUser.KTSid > 0)
                                 {
                                     // When KTSid is above 0, the last free button found becomes
-                                    // the selection. Otherwise the selection falls back to NoItem.
+                                    // the selection unless the previous button is still free.
+                                    // Otherwise the selection falls back to NoItem.
                                     sensWithKTS0 = wrlsSens;
                                 }
                                 itemUser.SensIndItems.Add(wrlsSens);
@@ -790,6 +791,7 @@ namespace Fiber.ViewModel
                     }
                     // The handler is detached while the selection is set, so this assignment does
                     // not start the user change handling.
+                    if (currentSens != null && currentSens != NoItem && itemUser.SensIndItems.Contains(currentSens)) sensWithKTS0 = currentSens;
                     userCollect.ItemPropertyChanged -= UserCollection_ItemPropertyChanged;
                     itemUser.SensIndItem = sensWithKTS0;
                     userCollect.ItemPropertyChanged += UserCollection_ItemPropertyChanged;
