@@ -40,8 +40,8 @@ namespace Fiber.ViewModel
 					currentZoneLoop.Active = true;
 					// The loop's own current sensor is put back at the head of the list, because
 					// the busy check below would filter it out as taken.
-					if (currentZone.SelectedZoneLoop != null)
-						currentZoneLoop.ZoneNumLoopItems.Add(currentZone.SelectedZoneLoop.ZoneNumLoopItem);
+					if (!string.IsNullOrEmpty(oldValue))
+						currentZoneLoop.ZoneNumLoopItems.Add(oldValue);
 					foreach (ShItem shItem in ShCollection)
 					{
 						if (!shItem.Active)
@@ -58,8 +58,8 @@ namespace Fiber.ViewModel
 					break;
 				case TypeLoop.Wireless:
 					currentZoneLoop.Active = true;
-					if (currentZone.SelectedZoneLoop != null)
-						currentZoneLoop.ZoneNumLoopItems.Add(currentZone.SelectedZoneLoop.ZoneNumLoopItem);
+					if (!string.IsNullOrEmpty(oldValue))
+						currentZoneLoop.ZoneNumLoopItems.Add(oldValue);
 
 					foreach (WrlsSensItem wrlsSens in wireless.WrlsSensCollection)
 					{
