@@ -78,7 +78,7 @@ namespace Fiber.ViewModel
 		private async Task<Boolean> ReplaceSensorLadoga(Int32 nmb, WirelessType type)
 		{
 			rnd = (Byte)this.Rand.Next(1, 255);
-			Boolean result = await Task.Factory.StartNew(() => { return proto.WrlsCommand(WirelessType.LadogaRK, 15, rnd, (Byte)nmb, 0, null); });
+			Boolean result = await Task.Factory.StartNew(() => { return proto.WrlsCommand(type, 15, rnd, (Byte)nmb, 0, null); });
 
 			if (result)
 			{
