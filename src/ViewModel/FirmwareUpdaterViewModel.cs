@@ -26,6 +26,7 @@ namespace Fiber.ViewModel
         Authorization Auth = new Authorization();
         Protocol proto = new Protocol();
         bool readyToUpdate = false;
+        bool uploading = false;
         byte module = 0;
 
         
@@ -205,6 +206,7 @@ namespace Fiber.ViewModel
             // Losing focus always stops polling. Otherwise the Refresh toggle decides, and
             // cancelling the token cuts short the delay that is waiting between polls.
             if (lostFocus == true) Refresh = false;
+            if (uploading) return;
             proto.Polling = Refresh;
             if (proto.Polling == false) { cancellToken?.Cancel(); }
             while (proto.Polling == true)
@@ -460,6 +462,7 @@ namespace Fiber.ViewModel
                 // while it is set, and StopDownloadFirmware uses it to choose between cancelling
                 // between blocks and sending a stop command.
                 proto.Polling = true;
+                uploading = true;
                 // сделали чтобы перед загрузкой нормально отработал ответ на широковещ запросы
                 bool success0 = await Task.Factory.StartNew(() => proto.FirmwareReadCurVer(Module, CUpdateInfoType.ud_i_dev_h_vers_rd));
                 if (success0 == true) ResponseAnalyse();
@@ -473,7 +476,8 @@ namespace Fiber.ViewModel
 
                 // The device expects a fixed 64-byte, zero-padded file name field.
                 byte[] filename = new byte[64];
-                Encoding.Default.GetBytes(Path.GetFileName(FilePathLocal)).CopyTo(filename, 0);
+                byte[] nameBytes = Encoding.Default.GetBytes(Path.GetFileName(FilePathLocal));
+                Array.Copy(nameBytes, filename, Math.Min(nameBytes.Length, filename.Length));
                 bool cancel = false;
 
                 bool success1 = await Task.Factory.StartNew(() => proto.FirmwareSetLocalTarget(Module, filename));
@@ -517,6 +521,7 @@ namespace Fiber.ViewModel
                         ProgressbarFile = cur * 100 / file.Length;
                     }
                 }
+                else cancel = true;
 
                 if (cancel)
                 {
@@ -554,6 +559,7 @@ namespace Fiber.ViewModel
                     
                 }
                 proto.Polling = false;
+                uploading = false;
             }
         }
 
