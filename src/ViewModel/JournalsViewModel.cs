@@ -393,9 +393,8 @@ namespace Fiber.ViewModel
                             if (jrnLine.Contains("Неправильное напряжение"))
                             {
                                 // us_zone is used as a 1-based index into sysTroubleTypes. Values
-                                // 1..8 add the fixed-width text; larger values add the raw number.
-                                // A value of 0 passes this check and gives an index of -1.
-                                if (sLog.us_zone <= sysTroubleTypes.Count)
+                                // 1..8 add the fixed-width text; 0 and larger values add the raw number.
+                                if (sLog.us_zone >= 1 && sLog.us_zone <= sysTroubleTypes.Count)
                                 {
                                     jrnLine += sysTroubleTypes[sLog.us_zone - 1];
                                     r["Signal"] = jrnLine;
