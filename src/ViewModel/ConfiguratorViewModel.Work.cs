@@ -112,9 +112,7 @@ namespace Fiber.ViewModel
 					DelSensorByID(Conf.Header.type_param);
 					Conf.LoopWrls[Conf.Header.type_param].SensID = 0;
 				}
-				// This returns true once the first command has been accepted, whatever the polling
-				// result.
-				return true;
+				return result1;
 			}
 			else return false;
 		}
