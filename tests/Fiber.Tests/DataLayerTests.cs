@@ -134,6 +134,34 @@ namespace Fiber.Tests
             new UserSync(users).PutBlock();
 
             Assert.Equal(before, Serializer.ToRaw(Conf.User[2]));
+            // An exclusion that is unticked is saved cleared.
+            Conf.User[2].pack1 |= 1 << 12;
+            users[2].Except = false;
+            new UserSync(users).PutBlock();
+            Assert.Equal(0, Conf.User[2].pack1 & 1 << 12);
+        }
+
+        [Fact]
+        public void TechnoLoopWithResistorsReadsBackAsWritten()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                var loop = new ShItem { TitleInd = "3", Active = true, ShTypeInd = (int)LoopType.LoopTechno, ShPreTypeInd = 1 };
+                loop.R0HandInd = "4.7 кОм";
+                loop.R1HandInd = "2.2 кОм";
+                new ShSync(new ItemObservableCollection<ShItem> { loop }).PutBlock();
+                var back = new ShItem { TitleInd = "3" };
+
+                new ShSync(new ItemObservableCollection<ShItem> { back }).GetBlock();
+
+                Assert.Equal(new[] { 4700, 2200 }, new[] { back.R0Hand, back.R1Hand });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

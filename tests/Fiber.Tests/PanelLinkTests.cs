@@ -80,11 +80,14 @@ namespace Fiber.Tests
             Assert.Equal(0, conf.Zone[1].ZoneID);
 
             var written = new ZoneConfig { ZoneID = Const.ID_ZONE, ZonePartIndex = 2 };
+            written.SetupLoop(0, TypeLoop.Local, 1, 0);
             Assert.False(Exchange(Request.Make(ControlGroups.config_gr, 2, (byte)CConfigTypeOP4M_1.cnfg_t_zone, 1, Serializer.ToRaw(written))).isErrorPack);
             Exchange(Request.Make(ControlGroups.config_gr, 1, (byte)CConfigTypeOP4M_1.cnfg_t_zone, 1));
 
             Assert.Equal(Const.ID_ZONE, conf.Zone[1].ZoneID);
             Assert.Equal(2, conf.Zone[1].ZonePartIndex);
+            // Wired sensor 1 is stored as 0, and its loop still counts as used.
+            Assert.True(conf.Zone[1].GetActive(0));
         }
 
         [Fact]

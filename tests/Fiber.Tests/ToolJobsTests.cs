@@ -55,6 +55,14 @@ namespace Fiber.Tests
             Assert.All(journal.DT.DefaultView.Cast<System.Data.DataRowView>(), r => Assert.Equal(2, r["Part"]));
             journal.ResetFilter.DoExecute(null);
             Assert.Equal(3, journal.DT.DefaultView.Count);
+
+            // A voltage fault without a trouble type (parameter 0) still gets its row.
+            Conf.JRecord = new FullRecordJournal[CurrentDevice.MaxJournals];
+            new ReceivedDataParser().ParsePage(
+                DataLayerTests.Page(1, ControlGroups.log_gr, (byte)CLogComm.com_rd_next_log, 0, 0, Record(1600000180, 75, 0, 1, 0)),
+                DataLayerTests.Page(0, ControlGroups.log_gr, (byte)CLogComm.com_rd_next_log, 0, 0, new byte[0]));
+            typeof(JournalsViewModel).GetMethod("GetJrn", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(journal, new object[] { 0m });
+            Assert.Equal("Авария. Модуль 1. Неправильное напряжение  Параметр-0", journal.DT.Rows[0]["Signal"]);
         }
 
         [Fact]
