@@ -1,6 +1,9 @@
 namespace Fiber.ControllerRaw
 {
     // Base синхронизация между Моделью объекта и сырым конфигом
+    /// <summary>
+    /// Two parameterless calls; the shown code gives no payload or result for either.
+    /// </summary>
     public interface ISync
     {
         /// <summary>
