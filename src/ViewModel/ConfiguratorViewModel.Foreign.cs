@@ -6,7 +6,7 @@ namespace Fiber.ViewModel
 {
     public partial class ConfiguratorViewModel
     {
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// добавить мастер устройство
         /// </summary>
@@ -27,7 +27,7 @@ namespace Fiber.ViewModel
             }
             
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async Task AddMasterAstraM() // ------------------- АСТРА--М -------------------
         {
             proto.Polling = false;
@@ -79,7 +79,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async Task AddMasterLadogaRK() // ------------------- Ладога-РК -------------------
         {
             proto.Polling = false;
@@ -120,7 +120,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async Task AddMasterLadogaRKI() // ------------------- Ладога-РКИ -------------------
         {
             proto.Polling = false;
@@ -162,7 +162,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// добавить датчик АСТРА--М
         /// </summary>
@@ -269,7 +269,7 @@ namespace Fiber.ViewModel
                 return "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// добавить датчик Ладога-РК(И)
         /// </summary>
@@ -345,7 +345,7 @@ namespace Fiber.ViewModel
             return "Ok";
 
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// перенести датчик на другой ретранслятор Ладога-РК(И)
         /// </summary>
@@ -391,7 +391,7 @@ namespace Fiber.ViewModel
             }
 
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// удалить датчик АСТРА--М
         /// </summary>
@@ -407,7 +407,7 @@ namespace Fiber.ViewModel
 
             return state;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// очистить ячейку от старого номера
         /// </summary>
@@ -424,7 +424,7 @@ namespace Fiber.ViewModel
                 default: return false;
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// Заменить датчик в ячейке (АСТРА-М)
         private async Task<bool> ReplaceSensorAstra(int nmb)
         {
@@ -458,7 +458,7 @@ namespace Fiber.ViewModel
             // result.
             return true;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// Заменить датчик в ячейке (Ладога-РК(И))
         private async Task<bool> ReplaceSensorLadoga(int nmb, Fiber.ModelRaw.WirelessType type)
         {
@@ -486,7 +486,7 @@ namespace Fiber.ViewModel
 
             return true;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// удалить датчик Ладога-РК(И)
         /// </summary>
@@ -510,7 +510,7 @@ namespace Fiber.ViewModel
             if (!state) return false;
             return true;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// очистить устройства беспроводной связи АСТРА--М
         /// </summary>
@@ -532,7 +532,7 @@ namespace Fiber.ViewModel
                 new Fiber.View.DialogMessage("Сообщение", "В процессе произошла ошибка! Ошибок - " + countErr).ShowDialog();
             return;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// очистить устройства беспроводной связи Ладога-РК(И)
         /// </summary>
@@ -983,7 +983,7 @@ namespace Fiber.ViewModel
 
             UpdateAppInformationCommand(SelectedPult.Addr);
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// Включить/выключить выход
         /// </summary>
@@ -1015,7 +1015,7 @@ namespace Fiber.ViewModel
                 SelectedOut.State.OffButtonEnabled = true;
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// получить состояние выхода
         /// </summary>
@@ -1044,7 +1044,7 @@ namespace Fiber.ViewModel
                 device.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// функция записи значения нового статических входов/выходов
         /// </summary>
@@ -1068,7 +1068,7 @@ namespace Fiber.ViewModel
                 SelectedOut.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async void WrlsCreateSystem(int NewType)
         {
             if ((Fiber.ModelRaw.WirelessType)NewType == Fiber.ModelRaw.WirelessType.None)
@@ -1112,7 +1112,7 @@ namespace Fiber.ViewModel
             }
                             
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async void DelMasterLadogaRK(Fiber.ModelRaw.WirelessType type)
         {
             // Deleting a Ladoga master unit only resets the local channel, radio line and central
@@ -1123,7 +1123,7 @@ namespace Fiber.ViewModel
             
 
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async void EditMasterAstraM()
         {
             proto.Polling = false;
@@ -1161,7 +1161,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async void EditMasterLadogaRK(Fiber.ModelRaw.WirelessType manufact)
         {
             proto.Polling = false;
@@ -1217,7 +1217,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async void MasterPropertiesAstraM()
         {
             proto.Polling = false;
@@ -1239,7 +1239,7 @@ namespace Fiber.ViewModel
             }
 
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         private async void MasterPropertiesLadogaRK()
         {
             proto.Polling = false;
@@ -1262,7 +1262,7 @@ namespace Fiber.ViewModel
             }
 
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// запись версии мастер-устройства
         /// </summary>
@@ -1302,7 +1302,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// Сохранить настройки сети ИБ8001v2 АСТРА--М
         /// </summary>
@@ -1317,7 +1317,7 @@ namespace Fiber.ViewModel
             // modal and blocks the method.
             bool state = await proto.WrlsSaveNet(SelectedSh.ID);//записать данные на прибор с ожиданием ответа
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// загрузить настройки сети мастер-устройства
         /// </summary>
@@ -1331,7 +1331,7 @@ namespace Fiber.ViewModel
 
             if (SelectedSh == null|| Wireless == null || Wireless.Master == null) return;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// запись настроек сети ИБ8001v2 АСТРА--М
         /// </summary>
@@ -1345,7 +1345,7 @@ namespace Fiber.ViewModel
 
             if (SelectedSh == null|| Wireless == null) return;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// применить настройки сети ИБ8001v2 АСТРА--М
         /// </summary>
@@ -1359,7 +1359,7 @@ namespace Fiber.ViewModel
 
             if (SelectedSh == null|| Wireless == null) return;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// постановка или снятие на охрану датчиков
         /// </summary>
@@ -1396,7 +1396,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// перенести все датчики на один ретранслятор
         /// </summary>
@@ -1487,7 +1487,7 @@ namespace Fiber.ViewModel
             else
                 new Fiber.View.DialogMessage("Сообщение", "Операция невозможна потому, что SelectedSh == null || SelectedSh.State.Processing").ShowDialog();
         }//private async void WrlsReplaceSens()
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// добавить датчик
         /// </summary>
@@ -1574,7 +1574,7 @@ namespace Fiber.ViewModel
             }
             return res;
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// Перенос датчика на другой ретранслятор
         /// </summary>
@@ -1618,7 +1618,7 @@ namespace Fiber.ViewModel
                 Wireless.SelectedWrlsSens.State = 0;
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// удалить датчик
         /// </summary>
@@ -1693,7 +1693,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// очистить устройства беспроводной связи
         /// </summary>
@@ -1733,7 +1733,7 @@ namespace Fiber.ViewModel
             SelectedSh.State.Processing = false;
             SelectedSh.State.ProcessingDescr = "";
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// Проверить состояние шлейфа CMD-.04
         /// </summary>
@@ -1755,7 +1755,7 @@ namespace Fiber.ViewModel
                     break;
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// Проверить состояние шлейфа ИБ8001v2 CMD-.04 АСТРА--М
         /// </summary>
@@ -1779,7 +1779,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.3.cs
+        // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
         /// Проверить состояние шлейфа Ладога-РК(И)
         /// </summary>
@@ -1802,7 +1802,7 @@ namespace Fiber.ViewModel
                 SelectedSh.State.ProcessingDescr = "";
             }
         }
-        // from ConfiguratorViewModel.18.cs
+        // from ConfiguratorViewModel.RepeatersAndSensorRemoval.cs
         public async Task<string> WrlsLadogaRKRegisterSensAsync(ModelRaw.WirelessType manufact, bool IntoMaster = false, bool IntoUser = false)
         {
             string resultMsg = "";                
@@ -1911,7 +1911,7 @@ namespace Fiber.ViewModel
             }
             return resultMsg;
         }
-        // from ConfiguratorViewModel.18.cs
+        // from ConfiguratorViewModel.RepeatersAndSensorRemoval.cs
         public async Task<bool> DelSensLadogaRK(int nmb, ModelRaw.WirelessType SystemType)
         {
                 rnd =(byte) Rand.Next(1, 255);
@@ -1928,7 +1928,7 @@ namespace Fiber.ViewModel
                 
                 return res;
         }
-        // from ConfiguratorViewModel.12.cs
+        // from ConfiguratorViewModel.PollingAndZones.cs
         /// <summary>
         /// Выбор зоны
         /// </summary>
