@@ -402,13 +402,13 @@ namespace Fiber
             {
                 // The first 2 bytes after the header are the open key. A non-zero key on a Web
                 // link marks the payload as scrambled.
-                byte[] p82 = new byte[2] { page[Marshal.SizeOf(ParsedHead)], page[1 + Marshal.SizeOf(ParsedHead)] };
-                ushort f82 = BitConverter.ToUInt16(p82, 0);
+                byte[] openKeyBytes = new byte[2] { page[Marshal.SizeOf(ParsedHead)], page[1 + Marshal.SizeOf(ParsedHead)] };
+                ushort openKey = BitConverter.ToUInt16(openKeyBytes, 0);
                 //Последние два byte-crc16 - так как размер (capasity), CRC16  привязал к концу блока данных осознано
-                byte[] p216 = new byte[2] { page[ParsedHead.data_len - 2 + Marshal.SizeOf(ParsedHead)], page[ParsedHead.data_len - 1 + Marshal.SizeOf(ParsedHead)] };
-                ushort f216 = BitConverter.ToUInt16(p216, 0);
+                byte[] crcBytes = new byte[2] { page[ParsedHead.data_len - 2 + Marshal.SizeOf(ParsedHead)], page[ParsedHead.data_len - 1 + Marshal.SizeOf(ParsedHead)] };
+                ushort crc = BitConverter.ToUInt16(crcBytes, 0);
                 byte[] parse_data = page.Skip(Marshal.SizeOf(ParsedHead)).Take(ParsedHead.data_len).ToArray();
-                if (CurrentDevice.CurCon == ConnectType.Web && f82 != 0) //Если данные выбраны без шифрования или через USB - дешифровку не выполняем
+                if (CurrentDevice.CurCon == ConnectType.Web && openKey != 0) //Если данные выбраны без шифрования или через USB - дешифровку не выполняем
                 {
                     Encrypting encrypt = new Encrypting(CurrentDevice.serNmb, CurrentDevice.remoteCode, CurrentDevice.sysId);
                     // Descrambling must come before the CRC16 check, because the CRC covers the
@@ -418,7 +418,7 @@ namespace Fiber
                 
                 byte[] body_data = parse_data.Take(parse_data.Length - 2).ToArray();//Обрезка CRC16 в конце data 
 
-                if (f216 != Crc.Kcrc16ft(0, body_data))
+                if (crc != Crc.Kcrc16ft(0, body_data))
                     throw new ArgumentException("Не совпадает контольная сумма CRC16 блока данных.", "Kcrc16ft");
 
                 // Drops the 2-byte key, leaving only the payload.

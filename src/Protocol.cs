@@ -1351,8 +1351,8 @@ namespace Fiber
             // The CRC16 covers all data bytes except its own 2 slots at the end, so it includes
             // the zero prefix and the payload.
             var pd = data.Take(data.Length - 2).ToArray();
-            var kernels = BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, pd));
-            Array.Copy(kernels, 0, data, data.Length - kernels.Length, kernels.Length);
+            var crcBytes = BitConverter.GetBytes((ushort)Crc.Kcrc16ft(0, pd));
+            Array.Copy(crcBytes, 0, data, data.Length - crcBytes.Length, crcBytes.Length);
             
             // Over Web, scrambling runs after the CRC is written, so the whole data area, CRC
             // included, is scrambled. The header itself is not scrambled.

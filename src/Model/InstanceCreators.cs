@@ -870,8 +870,7 @@ namespace Fiber.Model
 
         public ItemObservableCollection<ZoneLoopItem> SensorsCollectionCreator()
         {
-            var retransCollection = new ItemObservableCollection<ZoneLoopItem>();
-            return retransCollection;
+            return new ItemObservableCollection<ZoneLoopItem>();
         }
 
         #endregion

@@ -95,9 +95,9 @@ namespace Fiber.Model
         {
             if(NumChanals > 1)
             {
-                Char DlChar = (Char)('A');
-                DlChar = (char)(DlChar + (Char)Chan);
-                return TitleInd + ", канал " + DlChar.ToString();
+                Char Letter = 'A';
+                Letter = (char)(Letter + (Char)Chan);
+                return TitleInd + ", канал " + Letter.ToString();
             }
             else
                 return TitleInd;

@@ -303,9 +303,9 @@ namespace Fiber.Model
                 string Text = LoopNum.ToString();
                 if(numChanals > 1)
                 {
-                    Char DlChar = (Char)('A');
-                    DlChar = (char)(DlChar + loopChan);
-                    Text = Text + ", канал " + DlChar.ToString();
+                    Char Letter = 'A';
+                    Letter = (char)(Letter + loopChan);
+                    Text = Text + ", канал " + Letter.ToString();
                 }
                 return Text;
             }
@@ -424,9 +424,9 @@ namespace Fiber.Model
             {
                 if(numChanals > 1)
                 {
-                    Char DlChar = (Char)('A');
-                    DlChar = (char)(DlChar + loopChan);
-                    return DlChar.ToString();
+                    Char Letter = 'A';
+                    Letter = (char)(Letter + loopChan);
+                    return Letter.ToString();
                 }
                 else
                     return "";

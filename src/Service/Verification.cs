@@ -555,9 +555,8 @@ namespace Fiber.Service
                         .Where(x => x.Count() > 1);
             foreach (var d in dups)
             {
-                List<OutItem> aa= d.ToList();
                 List<int> outParts= new List<int>();
-                foreach (OutItem o in aa)
+                foreach (OutItem o in d)
                 {
                             if (!outParts.Contains(o.OutPartIndex + 1)) outParts.Add(o.OutPartIndex + 1);
                 }
@@ -577,15 +576,15 @@ namespace Fiber.Service
         public VerificatonArg CheckUser(ItemObservableCollection<UserItem> UserCollection, ItemObservableCollection<PartItem> PartCollection)
         {
             VerificatonArg verificatonArg = new VerificatonArg { result = true, messages = new List<string>() };
-            // HasAdmin stays true until an active administrator is seen. If it is still true after
+            // NoAdmin stays true until an active administrator is seen. If it is still true after
             // the loop, no administrator exists and a message is added.
-            bool HasAdmin = true;
+            bool NoAdmin = true;
             foreach (UserItem item in UserCollection)
             {
                 //проверяем только активных
                 if (!item.Active) { continue; }
                 //проверяем наличие Администратора
-                if (item.LevelKBInd == (int)LevelAccessView.Admin ) HasAdmin = false;
+                if (item.LevelKBInd == (int)LevelAccessView.Admin ) NoAdmin = false;
                 //проверяем допуск к неактивным разделам
                 if (!PartCollection[item.Part - 1].Active)
                 {
@@ -611,7 +610,7 @@ namespace Fiber.Service
                 }
                 
             }
-            if (HasAdmin) {
+            if (NoAdmin) {
                 verificatonArg.result = false;
                 verificatonArg.messages.Add(" Нет ни одного пользователя с правами администратора ! ");                
             }

@@ -181,9 +181,9 @@ namespace Fiber.ViewModel
         public async void AddOutputItem()
         {
             // TitleInd is counted from 1; "0" passes the parse but gives index -1 below.
-            if (!byte.TryParse(CurrentVirtualPart.TitleInd, out byte pinb))
+            if (!byte.TryParse(CurrentVirtualPart.TitleInd, out byte partNum))
                 return;
-            if (!PartCollection[pinb - 1].Active)
+            if (!PartCollection[partNum - 1].Active)
             {
                 UpdateStatus("Данный раздел неактивен.");
                 ShowMsg("Данный раздел неактивен", NotifierType.Information);
@@ -199,18 +199,18 @@ namespace Fiber.ViewModel
 
                 // на всякий случай найти для него доступный индекс в разделе (локальный)
                 if (CurrentVirtualPart == null) continue;
-                // With titles "1","2","4", indri stops at 2, so the new output fills slot 3; with
+                // With titles "1","2","4", newOutIndex stops at 2, so the new output fills slot 3; with
                 // no gaps it equals Count and is appended.
-                var indri = 0;
-                    // indri - индекс для нового VirtualItem в списке пользовательских выходов в виртуальном разделе
-                for (indri = 0; indri < CurrentVirtualPart.VirtualOutCollection.Count; indri++)
+                var newOutIndex = 0;
+                    // newOutIndex - индекс для нового VirtualItem в списке пользовательских выходов в виртуальном разделе
+                for (newOutIndex = 0; newOutIndex < CurrentVirtualPart.VirtualOutCollection.Count; newOutIndex++)
                 {
                     // если выход в тек разделе - имеет некорректный индекс, найти
-                    if (!int.TryParse(CurrentVirtualPart.VirtualOutCollection[indri].TitleInd, out var indra))
+                    if (!int.TryParse(CurrentVirtualPart.VirtualOutCollection[newOutIndex].TitleInd, out var titleNum))
                         continue;
 
                     // индекс корректен проверить соответствует ли он порядку расположения выхода
-                    if (indra == indri + 1) continue;
+                    if (titleNum == newOutIndex + 1) continue;
 
                     // если некорректен - значит нужно избавиться от "дырки"
                     break;
@@ -223,8 +223,8 @@ namespace Fiber.ViewModel
                     FuncOutCollection = new InstanceCreators(CurrentDevice.CurDev).FunOutCollectionCreator(),
                     Active = true,
                     // 1 выход в первом разделе ~ 3 выход 2 раздела
-                    OutPartIndex = pinb - 1,
-                    OutIndexInPart = indri,
+                    OutPartIndex = partNum - 1,
+                    OutIndexInPart = newOutIndex,
                     LocationFirstItems = new ObservableCollection<OutLocItem>(),
                     LocationFirstItem = "1",
                     LocationSecondItems = new ObservableCollection<string>(),
@@ -233,8 +233,7 @@ namespace Fiber.ViewModel
 
                 // The new item keeps the device slot's title, so the slot number shown stays tied
                 // to position i.
-                var tiNo = OutCollection[i].TitleInd;
-                newOut.TitleInd = tiNo;
+                newOut.TitleInd = OutCollection[i].TitleInd;
                 newOut.State = new OutStateItem();
 
                 // The item is replaced rather than edited so bound views see a new element at the
@@ -245,14 +244,14 @@ namespace Fiber.ViewModel
                 // можно создать новый VirtualItem, так как есть индекс для него + нужно указать реальный индекс (в устройстве)
                 var newId = new VirtualItem();
 
-                // Inserting at indri keeps the virtual list ordered by title.
-                CurrentVirtualPart.VirtualOutCollection.Insert(indri, newId);
+                // Inserting at newOutIndex keeps the virtual list ordered by title.
+                CurrentVirtualPart.VirtualOutCollection.Insert(newOutIndex, newId);
 
                 // реальный индекс - тот что стет использоваться в ркоманде	
                 newId.RealIndex = i;
 
                 // дать имя
-                newId.TitleInd = (indri + 1).ToString();
+                newId.TitleInd = (newOutIndex + 1).ToString();
 
 
                 // обновить CurrentVirtualOut, SelectedOut: установить данные текущего выбранного выхода, сохранить данные
@@ -282,8 +281,8 @@ namespace Fiber.ViewModel
         {
             // The current partition must be active before an output can be removed from it.
             if (!(virtualItem is VirtualItem currentModule)) return;
-            if (!byte.TryParse(currentVirtualPart.TitleInd, out byte pinb)) return;
-            if (!PartCollection[pinb - 1].Active)
+            if (!byte.TryParse(currentVirtualPart.TitleInd, out byte partNum)) return;
+            if (!PartCollection[partNum - 1].Active)
             {
                 UpdateStatus("Данный раздел неактивен.");
                 ShowMsg("Данный раздел неактивен", NotifierType.Information);

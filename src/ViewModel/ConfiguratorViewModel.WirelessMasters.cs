@@ -57,8 +57,8 @@ namespace Fiber.ViewModel
                     if (NoteAboutNotSavedChanges(Blocks.Out))
                         continue;
 
-                    bool polleng = await FastParser(() => proto.RulingOut(ControlCommandOutput.ocGetOutputState, (byte)SelectedOut.OutPartIndex, (byte)SelectedOut.OutIndexInPart));
-                    if (polleng)
+                    bool success = await FastParser(() => proto.RulingOut(ControlCommandOutput.ocGetOutputState, (byte)SelectedOut.OutPartIndex, (byte)SelectedOut.OutIndexInPart));
+                    if (success)
                     {
                         if (proto.Polling)
                         {

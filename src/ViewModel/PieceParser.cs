@@ -29,10 +29,10 @@ namespace Fiber.ViewModel
             // Each byte describes one loop of the zone. Bits 0-1 hold the loop kind, bit 2 the
             // wireless subtype, bit 3 the tamper flag, bits 4-5 the status code (0..3) and bit 6
             // the detail flag.
-            byte[] ByteZ = zoneShState.AttachedSh;
+            byte[] AttachedSh = zoneShState.AttachedSh;
             // The new table is built from scratch and compared with the shown one afterwards, so
             // the grid is replaced only when something actually changed.
-            ObservableCollection<ZoneStateGridItem> GridColrnew = new ObservableCollection<ZoneStateGridItem>();
+            ObservableCollection<ZoneStateGridItem> NewItems = new ObservableCollection<ZoneStateGridItem>();
 
             // The array must hold at least MaxLoopsInZone bytes, since every index up to that
             // count is read.
@@ -42,53 +42,53 @@ namespace Fiber.ViewModel
 
                 // Any loop kind other than Local or Wireless leaves ShNum empty, and that row is
                 // dropped below.
-                switch ((TypeLoop)(ByteZ[sh] & 0b00000011)) //тип шлейфа
+                switch ((TypeLoop)(AttachedSh[sh] & 0b00000011)) //тип шлейфа
                 {
                     case TypeLoop.Local:
                         itemS.ShNum = (sh + 1).ToString();
-                        itemS.Tamper = Convert.ToBoolean((ByteZ[sh] >> 3) & 1); //вскр
+                        itemS.Tamper = Convert.ToBoolean((AttachedSh[sh] >> 3) & 1); //вскр
                         // For a wired loop the guard, techno or fire meaning comes from the zone's
                         // configured type, not from the byte.
                         switch ((LoopType)zone.ZoneTypeInd)
                         {
                             case LoopType.LoopGuard:
                                 itemS.Type = "Проводной, Охранный";
-                                itemS.Status = Service.Aux.Decision4(((ByteZ[sh] >> 4) & 0b00000011),"Норма", "Нарушен", "Неисправность", "");
+                                itemS.Status = Service.Aux.Decision4(((AttachedSh[sh] >> 4) & 0b00000011),"Норма", "Нарушен", "Неисправность", "");
                                 // The break or short detail applies only to status 2, the fault
                                 // state. For any other status Details is cleared, so stale text
                                 // from a fault does not linger.
-                                if (((ByteZ[sh] >> 4) & 0b00000011)==2) itemS.Details = Service.Aux.Decision2((ByteZ[sh] >> 6) & 1, "Обрыв", "Замкнуто"); else itemS.Details = "";
+                                if (((AttachedSh[sh] >> 4) & 0b00000011)==2) itemS.Details = Service.Aux.Decision2((AttachedSh[sh] >> 6) & 1, "Обрыв", "Замкнуто"); else itemS.Details = "";
                                 break;
                             case LoopType.LoopTechno:
                                 itemS.Type = "Проводной, Технологический";
-                                itemS.Status = Service.Aux.Decision4(((ByteZ[sh] >> 4) & 0b00000011), "Норма", "Нарушен", "Неисправность", "");
-                                if (((ByteZ[sh] >> 4) & 0b00000011) == 2) itemS.Details = Service.Aux.Decision2((ByteZ[sh] >> 6) & 1, "Обрыв", "Замкнуто"); else itemS.Details = "";
+                                itemS.Status = Service.Aux.Decision4(((AttachedSh[sh] >> 4) & 0b00000011), "Норма", "Нарушен", "Неисправность", "");
+                                if (((AttachedSh[sh] >> 4) & 0b00000011) == 2) itemS.Details = Service.Aux.Decision2((AttachedSh[sh] >> 6) & 1, "Обрыв", "Замкнуто"); else itemS.Details = "";
                                 break;
                             case LoopType.LoopFire:
                                 itemS.Type = "Проводной, Пожарный";
-                                itemS.Status = Service.Aux.Decision4(((ByteZ[sh] >> 4) & 0b00000011), "Норма", "Пожар", "Неисправность", "Внимание");
-                                if (((ByteZ[sh] >> 4) & 0b00000011) == 2) itemS.Details = Service.Aux.Decision2((ByteZ[sh] >> 6) & 1, "Обрыв", "Замкнуто"); else itemS.Details = "";
+                                itemS.Status = Service.Aux.Decision4(((AttachedSh[sh] >> 4) & 0b00000011), "Норма", "Пожар", "Неисправность", "Внимание");
+                                if (((AttachedSh[sh] >> 4) & 0b00000011) == 2) itemS.Details = Service.Aux.Decision2((AttachedSh[sh] >> 6) & 1, "Обрыв", "Замкнуто"); else itemS.Details = "";
                                 break;
                         }
                         break;
                     case TypeLoop.Wireless:
                         itemS.ShNum = (sh + 1).ToString();
-                        itemS.Tamper = Convert.ToBoolean((ByteZ[sh] >> 3) & 1); //вскр
+                        itemS.Tamper = Convert.ToBoolean((AttachedSh[sh] >> 3) & 1); //вскр
                         // For a wireless loop the guard or fire choice comes from bit 2 of the
                         // byte itself. 0 maps to guard and 1 to fire through the LoopType values.
-                        switch ((LoopType)((ByteZ[sh] >> 2) & 1))
+                        switch ((LoopType)((AttachedSh[sh] >> 2) & 1))
                         {
                             case LoopType.LoopGuard:
                                 itemS.Type = "Беспроводной, Охранный";
-                                itemS.Status = Service.Aux.Decision4(((ByteZ[sh] >> 4) & 0b00000011), "Норма", "Нарушен", "Неисправность", "Потеря связи");
+                                itemS.Status = Service.Aux.Decision4(((AttachedSh[sh] >> 4) & 0b00000011), "Норма", "Нарушен", "Неисправность", "Потеря связи");
                                 // On wireless loops bit 6 means battery state and is shown for
                                 // every status, unlike the wired break or short detail.
-                                itemS.Details = Service.Aux.Decision2((ByteZ[sh] >> 6) & 1, "Батарея разряжена", "Батарея в норме");
+                                itemS.Details = Service.Aux.Decision2((AttachedSh[sh] >> 6) & 1, "Батарея разряжена", "Батарея в норме");
                                 break;
                             case LoopType.LoopFire:
                                 itemS.Type = "Беспроводной, Пожарный";
-                                itemS.Status = Service.Aux.Decision4(((ByteZ[sh] >> 4) & 0b00000011), "Норма", "Пожар", "Неисправность", "Внимание!");
-                                itemS.Details = Service.Aux.Decision2((ByteZ[sh] >> 6) & 1, "Батарея разряжена", "Батарея в норме");
+                                itemS.Status = Service.Aux.Decision4(((AttachedSh[sh] >> 4) & 0b00000011), "Норма", "Пожар", "Неисправность", "Внимание!");
+                                itemS.Details = Service.Aux.Decision2((AttachedSh[sh] >> 6) & 1, "Батарея разряжена", "Батарея в норме");
                                 break;
                         }
                         break;
@@ -116,33 +116,33 @@ namespace Fiber.ViewModel
 
                 // Only rows that got a loop number are kept. The new table can therefore be
                 // shorter than MaxLoopsInZone.
-                if (!String.IsNullOrEmpty(itemS.ShNum)) GridColrnew.Add(itemS);
+                if (!String.IsNullOrEmpty(itemS.ShNum)) NewItems.Add(itemS);
             }
 
             // A different row count means a different set of loops, so the old table is swapped
             // without a per-row comparison.
-            if (zone.State.ZoneStateGridItems.Count != GridColrnew.Count)
+            if (zone.State.ZoneStateGridItems.Count != NewItems.Count)
             {
                 zone.State.ZoneStateGridItems.Clear();
                 // The whole collection is reassigned rather than edited in place. Bindings pick up
                 // the new instance only if the property setter raises change notification.
-                zone.State.ZoneStateGridItems = GridColrnew;                           
+                zone.State.ZoneStateGridItems = NewItems;                           
             } else
-            for (int i = 0; i < GridColrnew.Count; i++)
+            for (int i = 0; i < NewItems.Count; i++)
             {
                 // Every displayed field takes part in the comparison. A field added to
                 // ZoneStateGridItem must be added here too, or its changes will not refresh the
                 // grid.
-                if ((zone.State.ZoneStateGridItems[i].Type != GridColrnew[i].Type) ||
-                    (zone.State.ZoneStateGridItems[i].Status != GridColrnew[i].Status) ||
-                    (zone.State.ZoneStateGridItems[i].Details != GridColrnew[i].Details) ||
-                    (zone.State.ZoneStateGridItems[i].TextColor != GridColrnew[i].TextColor) ||
-                    (zone.State.ZoneStateGridItems[i].ShNum != GridColrnew[i].ShNum) ||
-                    (zone.State.ZoneStateGridItems[i].Tamper != GridColrnew[i].Tamper)
+                if ((zone.State.ZoneStateGridItems[i].Type != NewItems[i].Type) ||
+                    (zone.State.ZoneStateGridItems[i].Status != NewItems[i].Status) ||
+                    (zone.State.ZoneStateGridItems[i].Details != NewItems[i].Details) ||
+                    (zone.State.ZoneStateGridItems[i].TextColor != NewItems[i].TextColor) ||
+                    (zone.State.ZoneStateGridItems[i].ShNum != NewItems[i].ShNum) ||
+                    (zone.State.ZoneStateGridItems[i].Tamper != NewItems[i].Tamper)
                     )
                 {
                     zone.State.ZoneStateGridItems.Clear();
-                    zone.State.ZoneStateGridItems = GridColrnew;
+                    zone.State.ZoneStateGridItems = NewItems;
                     break;
                 }
             }
@@ -353,14 +353,14 @@ namespace Fiber.ViewModel
             // If the title is not numeric the zone grid is left as it was.
             if (!TitleInd.HasValue) return;
 
-            ItemObservableCollection<PartStateGridItem> GridColrnew = new ItemObservableCollection<PartStateGridItem>();
+            ItemObservableCollection<PartStateGridItem> NewItems = new ItemObservableCollection<PartStateGridItem>();
             // Only active zones belonging to this partition are listed, in the order of the zone
             // collection. The position inside the partition selects the bit in each state mask.
             foreach (var Item in ZoneCollection)
             {
                 if ((Item.Active) && (Item.ZonePartIndex == TitleInd))
                 {
-                    GridColrnew.Add(new PartStateGridItem
+                    NewItems.Add(new PartStateGridItem
                     {
                         Title = (Item.ZoneIndexInPart + 1).ToString(),
                         Alert = state.AlertededZone(Item.ZoneIndexInPart),
@@ -374,23 +374,23 @@ namespace Fiber.ViewModel
 
             // This uses the same replace-only-on-change rule as the zone loop table. All compared
             // fields must match the ones displayed.
-            if (part.State.GridStateItems.Count != GridColrnew.Count)
+            if (part.State.GridStateItems.Count != NewItems.Count)
             {
                     part.State.GridStateItems.Clear();
-                    part.State.GridStateItems = GridColrnew;
+                    part.State.GridStateItems = NewItems;
             } else
-            for (int i = 0; i < GridColrnew.Count; i++)
+            for (int i = 0; i < NewItems.Count; i++)
             {
-                if ((part.State.GridStateItems[i].Title != GridColrnew[i].Title) ||
-                    (part.State.GridStateItems[i].Alert != GridColrnew[i].Alert) ||
-                    (part.State.GridStateItems[i].ShadowStat != GridColrnew[i].ShadowStat) ||
-                    (part.State.GridStateItems[i].IsBroken != GridColrnew[i].IsBroken) ||
-                    (part.State.GridStateItems[i].Except != GridColrnew[i].Except) ||
-                    (part.State.GridStateItems[i].SensorBatteryLow != GridColrnew[i].SensorBatteryLow)
+                if ((part.State.GridStateItems[i].Title != NewItems[i].Title) ||
+                    (part.State.GridStateItems[i].Alert != NewItems[i].Alert) ||
+                    (part.State.GridStateItems[i].ShadowStat != NewItems[i].ShadowStat) ||
+                    (part.State.GridStateItems[i].IsBroken != NewItems[i].IsBroken) ||
+                    (part.State.GridStateItems[i].Except != NewItems[i].Except) ||
+                    (part.State.GridStateItems[i].SensorBatteryLow != NewItems[i].SensorBatteryLow)
                     )
                 {
                     part.State.GridStateItems.Clear();
-                    part.State.GridStateItems = GridColrnew;
+                    part.State.GridStateItems = NewItems;
                     break;
                 }               
             }
@@ -636,7 +636,7 @@ namespace Fiber.ViewModel
                 j += 4;
             }
 
-            ObservableCollection<MSStateGridItem> GridColrnew = new ObservableCollection<MSStateGridItem>();
+            ObservableCollection<MSStateGridItem> NewItems = new ObservableCollection<MSStateGridItem>();
             for (int i = 0; i < CurrentDevice.MaxInterfacesMS; i++)
             {
                 InfoConnectStat inf1 = Service.Serializer.FromRaw<InfoConnectStat>(packIF[i]);
@@ -689,25 +689,25 @@ namespace Fiber.ViewModel
                         break;
                 }
 
-                GridColrnew.Add(item);
+                NewItems.Add(item);
             }
 
             // The interface table follows the same replace-only-on-change rule as the other grids.
-            if (ms.State.IFItems.Count != GridColrnew.Count)
+            if (ms.State.IFItems.Count != NewItems.Count)
             {
                     ms.State.IFItems.Clear();
-                    ms.State.IFItems = GridColrnew;
+                    ms.State.IFItems = NewItems;
             } else
-            for (int i = 0; i < GridColrnew.Count; i++)
+            for (int i = 0; i < NewItems.Count; i++)
             {
-                if ((ms.State.IFItems[i].Title != GridColrnew[i].Title) ||
-                    (ms.State.IFItems[i].StateIF != GridColrnew[i].StateIF) ||
-                    (ms.State.IFItems[i].TextColor != GridColrnew[i].TextColor) ||
-                    (ms.State.IFItems[i].TypeConnect != GridColrnew[i].TypeConnect) ||
-                    (ms.State.IFItems[i].TypeIF != GridColrnew[i].TypeIF))
+                if ((ms.State.IFItems[i].Title != NewItems[i].Title) ||
+                    (ms.State.IFItems[i].StateIF != NewItems[i].StateIF) ||
+                    (ms.State.IFItems[i].TextColor != NewItems[i].TextColor) ||
+                    (ms.State.IFItems[i].TypeConnect != NewItems[i].TypeConnect) ||
+                    (ms.State.IFItems[i].TypeIF != NewItems[i].TypeIF))
                 {
                     ms.State.IFItems.Clear();
-                    ms.State.IFItems = GridColrnew;
+                    ms.State.IFItems = NewItems;
                     break;
                 }
             }
