@@ -67,7 +67,7 @@ namespace Fiber.ControllerRaw
 					// masterBytes is split into ItemLadogaRK-sized records. It must hold at least
 					// MaxTalraliaUALE records, or the loop below indexes past the end.
 					byte[][] mas = Aux.OneToTwo(Conf.WMConfig.masterBytes, System.Runtime.InteropServices.Marshal.SizeOf(typeof(ItemLadogaRK)));
-					ItemLadogaRK[] j = new ItemLadogaRK[ (int)Const.MaxTalraliaUALE ];
+					ItemLadogaRK[] j = new ItemLadogaRK[ Const.MaxTalraliaUALE ];
 					wrlsCommon.Master.WrlsMasterCollection.Clear();
 					for (int m=0;m<Const.MaxTalraliaUALE; m++)
 					{
@@ -99,7 +99,7 @@ namespace Fiber.ControllerRaw
                     wrls.ManufactInd = (int)WirelessType.LadogaRKI;
 					wrls.WrlsIsCreated = true;
 					byte[][] masI = Aux.OneToTwo(Conf.WMConfig.masterBytes, System.Runtime.InteropServices.Marshal.SizeOf(typeof(ItemLadogaRK)));
-					ItemLadogaRK[] jI = new ItemLadogaRK[ (int)Const.MaxTalraliaUALE ];
+					ItemLadogaRK[] jI = new ItemLadogaRK[ Const.MaxTalraliaUALE ];
 					wrlsCommon.Master.WrlsMasterCollection.Clear();
 					for (int m=0;m<Const.MaxTalraliaUALE; m++)
 					{

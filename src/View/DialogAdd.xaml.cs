@@ -115,7 +115,7 @@ namespace Fiber.View
             if (WrlsVM == null) return;
             WrlsVM.SelectedReceiver = fieldBox.SelectedIndex + 1;
             RetrSelector.ItemsSource = WrlsVM.RetranslatorsOfSelectedReceiver;
-            int count = ((IEnumerable)RetrSelector.ItemsSource).OfType<object>().Count();
+            int count = RetrSelector.ItemsSource.OfType<object>().Count();
             if (count == 1)
             {
                 RetrSelector.SelectedIndex = 0;

@@ -392,7 +392,7 @@ namespace Fiber.ViewModel
 
             foreach (var item in Settings.Default.Servers)
             {
-                serversStore.Add((string)item);
+                serversStore.Add(item);
             }
         }
 

@@ -324,8 +324,7 @@ namespace Fiber.ViewModel
                         };
                         // The slot keeps its device-wide title, while the partition item gets its
                         // own number inside the partition.
-                        var titleInd = ZoneCollection[i].TitleInd;
-                        zoneItem.TitleInd = titleInd;
+                        zoneItem.TitleInd = ZoneCollection[i].TitleInd;
                         zoneItem.State = new ZoneStateItem() { ZoneStateGridItems = new ObservableCollection<ZoneStateGridItem>() };
 
                         ZoneCollection.RemoveAt(i);

@@ -728,7 +728,7 @@ namespace Fiber.ViewModel
                 // The buffer is 6 bytes. The int's four bytes go into the low positions and the
                 // last two stay zero.
                 byte[] pass = new byte[6];
-                Array.Copy((byte[])BitConverter.GetBytes(dlg.Number), 0, pass, 0, 4);
+                Array.Copy(BitConverter.GetBytes(dlg.Number), 0, pass, 0, 4);
                 // The same password is rejected only if another user has it. Finding it on the
                 // selected user itself is allowed.
                 string match = new KeyFind().Overlap(pass, UserCollection);

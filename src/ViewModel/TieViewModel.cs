@@ -314,7 +314,7 @@ namespace Fiber.ViewModel
 		{
 			// The session request runs through FastStart, which returns a success flag and a
 			// message to show.
-			var (r, m) = await new FastStart().ActAndParse((Func<bool>)(() => proto.AccessOpenSession()));
+			var (r, m) = await new FastStart().ActAndParse(() => proto.AccessOpenSession());
 
 			if (r) // Если удалось открыть сессию 
 			{
