@@ -47,14 +47,14 @@ namespace Fiber.ControllerRaw
             // Bit 1 of outPack selects wired (0) or wireless (1); the location fields mean
             // different things for each.
             output.TypeOut             = Conf.Out[i].outPack >> 1 & 0x01;
-            if (output.TypeOut == 0)
+            if (output.TypeOut == (int)OutType.Local)
             {
                 // The module index is zero-based in the raw block and one-based on screen.
                 output.LocationFirstItem = (Conf.Out[i].OutModulIndex+1).ToString();
                 output.LocationSecondIndex = Conf.Out[i].OutInModul;
             }
 
-            if (output.TypeOut == 1)
+            if (output.TypeOut == (int)OutType.Wireless)
             {
                 // Wireless address 0 is shown as "Нет", and Put maps "Нет" back to 0.
                 output.LocationFirstItem = Conf.Out[i].OutAddrWireless == 0 ? "Нет" : Conf.Out[i].OutAddrWireless.ToString();
@@ -79,7 +79,7 @@ namespace Fiber.ControllerRaw
                 Conf.Out[i].OutPartIndex = (byte)output.OutPartIndex;
                 Conf.Out[i].OutIndexInPart = (byte)output.OutIndexInPart;
                 Conf.Out[i].OutFaultMonitor = output.OutFaultMonitor;
-                if (output.TypeOut == 0)
+                if (output.TypeOut == (int)OutType.Local)
                 {
                     Conf.Out[i].OutInModul = (byte)output.LocationSecondIndex;
                     // Wired location text must parse as an integer here, otherwise int.Parse
@@ -87,7 +87,7 @@ namespace Fiber.ControllerRaw
                     Conf.Out[i].OutModulIndex = (byte)(int.Parse(output.LocationFirstItem)-1);
                 }
 
-                if (output.TypeOut == 1)
+                if (output.TypeOut == (int)OutType.Wireless)
                 {
                     if (output.LocationFirstItem == "Нет") Conf.Out[i].OutAddrWireless = 0;
                     else

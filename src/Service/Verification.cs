@@ -82,7 +82,7 @@ namespace Fiber.Service
             // With ManufactInd 2, active modules whose DevGateway is 8 are rejected, except the
             // module with ID 1. One message is added per offending module, so the same text can
             // repeat.
-            if (wireless.ManufactInd == 2)
+            if (wireless.ManufactInd == (int)ModelRaw.WirelessType.LadogaRK)
             {
                 foreach (ModItem item in ModCollection)
                 {
@@ -97,7 +97,7 @@ namespace Fiber.Service
             foreach (PultItem item in PultCollection)
             {
                 if (!item.Active) { continue; }              
-                if (wireless.ManufactInd == 2)
+                if (wireless.ManufactInd == (int)ModelRaw.WirelessType.LadogaRK)
                 {
                     verificatonArg.result = false;
                     verificatonArg.messages.Add("Текущая беспроводная система и Пульты не могут работать вместе");

@@ -379,7 +379,7 @@ namespace Fiber.ViewModel
 				if (zoneITem.ZonePartIndex != index)
 					continue;
 				// Zones of type 1 get no arming-mode row, so they are left out of this table.
-				if (zoneITem.ZoneTypeInd == 1)
+				if (zoneITem.ZoneTypeInd == (int)ZoneType.ZoneTypeFire)
 					continue;
 
 				// тип включения

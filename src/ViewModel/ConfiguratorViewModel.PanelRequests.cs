@@ -148,7 +148,7 @@ namespace Fiber.ViewModel
                     // A new token source is made for every delay so that cancelling it ends only
                     // the current one-second wait and the loop then re-checks proto.Polling.
                     cancellToken = new CancellationTokenSource();
-                    try { await TaskEx.Delay(1000, cancellToken.Token); }
+                    try { await TaskEx.Delay(Const.PollingInterval, cancellToken.Token); }
                     catch (Exception ex) { if (!(ex is OperationCanceledException)) Log.Err(ex); }
                 }
                 // The indicator is hidden on every exit path from the loop: success, missing

@@ -150,12 +150,12 @@ namespace Fiber.ViewModel
                         // Type 0 outputs are addressed in groups of 8: item "2" with second index
                         // 3 gives 3 + (2 - 1) * 8 = 11. int.Parse throws on a non-numeric item,
                         // which the catch reports in the status bar.
-                        if (SelectedOut.TypeOut == 0)
-                            index = SelectedOut.LocationSecondIndex + (int.Parse(SelectedOut.LocationFirstItem) - 1) * 8;
+                        if (SelectedOut.TypeOut == (int)OutType.Local)
+                            index = SelectedOut.LocationSecondIndex + (int.Parse(SelectedOut.LocationFirstItem) - 1) * Const.MaxOutInMod;
 
                         // Type 1 outputs use the first location item alone, counted from 1, so "5"
                         // gives index 4.
-                        if (SelectedOut.TypeOut == 1)
+                        if (SelectedOut.TypeOut == (int)OutType.Wireless)
                             index = int.Parse(SelectedOut.LocationFirstItem) - 1;
 
                         var outStat = Serializer.FromRaw<OutState>(Conf.data);

@@ -69,8 +69,8 @@ namespace Fiber.ViewModel
                                 // LocationFirstItem "2" and LocationSecondIndex 3, numberOut = 3 +
                                 // (2 - 1) * 8 = 11. Otherwise "2" gives 1. int.Parse throws on
                                 // non-numeric text; the catch below logs it.
-                                if (SelectedOut.TypeOut == 0)
-                                    numberOut = SelectedOut.LocationSecondIndex + (int.Parse(SelectedOut.LocationFirstItem) - 1) * 8;
+                                if (SelectedOut.TypeOut == (int)OutType.Local)
+                                    numberOut = SelectedOut.LocationSecondIndex + (int.Parse(SelectedOut.LocationFirstItem) - 1) * Const.MaxOutInMod;
                                 else
                                     numberOut = int.Parse(SelectedOut.LocationFirstItem) - 1;
                                 OutState OS = Serializer.FromRaw<OutState>(Conf.data);

@@ -326,7 +326,7 @@ namespace Fiber.ViewModel
                 }
                 // With no live connection, the channel is switched to USB and saved to settings,
                 // then the code waits one second for the link before sending the reset command.
-                if (Road.CheckConnect() == false) { CurrentDevice.CurCon = ConnectType.USB; Properties.Settings.Default.LastChannel = 1; Properties.Settings.Default.Save(); Road.Connect(); await TaskEx.Delay(1000); }
+                if (Road.CheckConnect() == false) { CurrentDevice.CurCon = ConnectType.USB; Properties.Settings.Default.LastChannel = (int)ConnectType.USB; Properties.Settings.Default.Save(); Road.Connect(); await TaskEx.Delay(1000); }
                 bool result = await Task.Factory.StartNew(() => proto.FirmwareControlUpdate(Module, CUpdateControlType.ud_c_init_dev));
                 if (result == true)
                 {

@@ -464,7 +464,7 @@ namespace Fiber.ViewModel
             wrlsSens.State.BatLevel = (state.rest_battery & 127).ToString();
 
             // The battery level is shown only for manufacturer index 1.
-            wrlsSens.State.BatLevelIsVisible = (ManufactInd == 1);
+            wrlsSens.State.BatLevelIsVisible = (ManufactInd == (int)WirelessType.AstraM);
 
             wrlsSens.State.Loss = state.Loss;
             wrlsSens.State.MainPower = state.MainPower;
