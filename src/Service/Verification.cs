@@ -3,14 +3,12 @@ using Fiber.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows; // элементы WPF
 using System.Windows.Controls; // стандартные контролы
 using System.Windows.Data; // привязка данных
 using System.Windows.Documents; // поддержка документов
 using System.Windows.Input; // поддержка ввода
 using System.Windows.Media; // анимация, текст
-using System.Windows.Documents;
 using Fiber.View;
 using System.ComponentModel;
 using ToastNotifications;
@@ -20,7 +18,6 @@ using System.Xml.Serialization;
 using System.Windows.Threading;
 using System.Data;
 using System.Timers;
-using System.Data;
 using System.Management;
 using System.Windows.Media.Effects;
 using System.Runtime.InteropServices;

@@ -13,7 +13,6 @@ using ToastNotifications.Lifetime;
 using ToastNotifications.Messages;
 using ToastNotifications.Position;
 using ToastNotifications.Lifetime.Clear;
-using System.Threading.Tasks;
 using Microsoft.Runtime.CompilerServices;
 
 namespace Fiber.ViewModel
