@@ -14,8 +14,7 @@ namespace Fiber.View
             InitializeComponent();
             // Each window gets its own view model, so its state is not shared between journal
             // windows.
-            JournalsViewModel tempJViewModel = new JournalsViewModel();
-            DataContext = tempJViewModel;
+            DataContext = new JournalsViewModel();
         }
     }
 }

@@ -343,8 +343,7 @@ namespace Fiber.ViewModel
                 {
                     #region Журнал событий
                     case CLogType.log_secure:
-                        SecLog sLog = new SecLog();
-                        sLog = Fiber.Service.Serializer.FromRaw<Fiber.ModelRaw.SecLog>(jrn.LogRecord.CurrentLog);
+                        SecLog sLog = Fiber.Service.Serializer.FromRaw<Fiber.ModelRaw.SecLog>(jrn.LogRecord.CurrentLog);
                         // Records whose event index is outside records, or whose format is 2 or 3,
                         // are dropped without a row, because each Rec has exactly two lines (index
                         // 0 and 1).
@@ -420,8 +419,7 @@ namespace Fiber.ViewModel
                     // Technological and system records are decoded or skipped but never added to
                     // the table.
                     case CLogType.log_techno:
-                        TechLog tLog = new TechLog();
-                        tLog = Serializer.FromRaw<TechLog>(jrn.LogRecord.CurrentLog);
+                        TechLog tLog = Serializer.FromRaw<TechLog>(jrn.LogRecord.CurrentLog);
                         break;
 
                     #endregion

@@ -544,8 +544,7 @@ namespace Fiber.ViewModel
             ObservableCollection<CTechnoParamRecord> NewItems = new ObservableCollection<CTechnoParamRecord>();
             for (int i = 0; i < recordsNumber; i++)
             {
-                CTechnoParamRecord RecCTechnoParamRecord = Service.Serializer.FromRaw<CTechnoParamRecord>(data.Skip(i * 3 + 2).Take(3).ToArray());
-                NewItems.Add(RecCTechnoParamRecord);
+                NewItems.Add(Service.Serializer.FromRaw<CTechnoParamRecord>(data.Skip(i * 3 + 2).Take(3).ToArray()));
             }
 
             // count serves only as a changed flag. It is nonzero when the length or any record's
