@@ -53,7 +53,8 @@ namespace Fiber.ControllerRaw
 			Conf.Zone[i].ZonePartIndex = (byte)zone.ZonePartIndex;
 			Conf.Zone[i].ZoneIndexInPart = (byte)zone.ZoneIndexInPart;
 			Array.Clear(Conf.Zone[i].ZoneDescript, 0, Conf.Zone[i].ZoneDescript.Length);
-			Array.Copy(Encoding.Default.GetBytes(zone.Description), Conf.Zone[i].ZoneDescript, Math.Min(Encoding.Default.GetByteCount(zone.Description), Conf.Zone[i].ZoneDescript.Length));
+			byte[] descript = Encoding.Default.GetBytes(zone.Description);
+			Array.Copy(descript, Conf.Zone[i].ZoneDescript, Math.Min(descript.Length, Conf.Zone[i].ZoneDescript.Length));
 			// The byte is reset so that no bits from the previous value survive.
 			Conf.Zone[i].PackZoneType = 0;
 			Conf.Zone[i].PackZoneType |= (byte)zone.ZoneTypeInd;

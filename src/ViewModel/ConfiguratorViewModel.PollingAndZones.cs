@@ -407,12 +407,10 @@ namespace Fiber.ViewModel
                         {
                             //Отключаем прочие зоны
                             spy.TurnOffBlockItemFromZero(SelectedBlock, (byte)virtualZone.RealIndex);
+                            // The item is removed from the partition only when the write succeeded.
+                            CurrentVirtualPart.VirtualZoneCollection.Remove(virtualZone);
                         }
                         else ZoneCollection[virtualZone.RealIndex].Active = true;
-
-                        // The item is removed from the partition only when the write succeeded.
-                        if (success)
-                            CurrentVirtualPart.VirtualZoneCollection.Remove(virtualZone);
 
                         // Another zone is selected so the view does not keep the deleted one. It
                         // is null when the partition is empty.
