@@ -52,8 +52,9 @@ namespace Fiber.ControllerRaw
         void Put(EthItem eth)
         {
 
-            // One bad or null address aborts the rest of the block, so fields after it, including
-            // DHCP and SNTP, keep their old raw values. Fields before it are already written.
+            // One bad or null address aborts the rest of the addresses, so those after it keep
+            // their old raw values. Fields before it are already written; DHCP and SNTP are
+            // written whatever the addresses hold.
             try
             {
                 Conf.Eth.ip_addr = BitConverter.ToUInt32(IPAddress.Parse(eth.SelfIP.Trim()).GetAddressBytes(), 0);
@@ -62,17 +63,16 @@ namespace Fiber.ControllerRaw
                 Conf.Eth.if_broadaddr = BitConverter.ToUInt32(IPAddress.Parse(eth.Broadcast.Trim()).GetAddressBytes(), 0);
                 Conf.Eth.ip_dns = BitConverter.ToUInt32(IPAddress.Parse(eth.DNS.Trim()).GetAddressBytes(), 0);
                 Conf.Eth.ip_tftp = BitConverter.ToUInt32(IPAddress.Parse(eth.TFTP.Trim()).GetAddressBytes(), 0);
-
-                Conf.Eth.dhcp_enable = eth.DHCP ? (ushort)43605 : (ushort)21930;
-
-                Array.Clear(Conf.Eth.sntp_addr_str, 0, Conf.Eth.sntp_addr_str.Length);
-                Encoding.Default.GetBytes(eth.SNTP).CopyTo(Conf.Eth.sntp_addr_str, 0);
             }
             catch (Exception e)
             {
                 Log.Err(e);
             }
-            
+
+            Conf.Eth.dhcp_enable = eth.DHCP ? (ushort)43605 : (ushort)21930;
+
+            Array.Clear(Conf.Eth.sntp_addr_str, 0, Conf.Eth.sntp_addr_str.Length);
+            Encoding.Default.GetBytes(eth.SNTP).CopyTo(Conf.Eth.sntp_addr_str, 0);
         }
     }
 }

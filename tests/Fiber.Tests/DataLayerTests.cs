@@ -142,6 +142,19 @@ namespace Fiber.Tests
         }
 
         [Fact]
+        public void EthernetBlockOnDhcpKeepsDhcpAndSntpWithAnAddressLeftEmpty()
+        {
+            var eth = new EthItem { SelfIP = "192.168.1.10", Mask = "", DHCP = true, SNTP = "pool.ntp.org" };
+            Conf.Eth = new EthernetConfig();
+            new EthSync(eth).PutBlock();
+            var back = new EthItem();
+
+            new EthSync(back).GetBlock();
+
+            Assert.Equal(new object[] { "192.168.1.10", true, "pool.ntp.org" }, new object[] { back.SelfIP, back.DHCP, back.SNTP });
+        }
+
+        [Fact]
         public void TechnoLoopWithResistorsReadsBackAsWritten()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
