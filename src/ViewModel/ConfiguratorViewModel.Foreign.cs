@@ -45,9 +45,9 @@ namespace Fiber.ViewModel
             {
                 if (dialog.Check_Default == true)
                 {
-                    // Resets the selected master unit to defaults before it is read below. This
-                    // happens even when the dialog was cancelled.
-                    Wireless.Master.SelectedWrlsMaster.Default();
+                    // Resets the selected master unit, if one is selected, to defaults before it
+                    // is read below. This happens whatever the dialog's result.
+                    Wireless.Master.SelectedWrlsMaster?.Default();
                 }
             }
 
@@ -134,7 +134,7 @@ namespace Fiber.ViewModel
             if (dialog.ShowDialog() == true)
                 setRetranslatorVariant = 1;
             if (dialog.Check_Default == true)
-                Wireless.Master.SelectedWrlsMaster.Default();
+                Wireless.Master.SelectedWrlsMaster?.Default();
 
             SelectedSh.State.Processing = true;
             SelectedSh.State.ProcessingDescr = "WAIT";
@@ -448,15 +448,13 @@ namespace Fiber.ViewModel
             }
 
             // When the panel or the radio system went away during the await, Processing is not
-            // cleared, but true is still returned.
-            if (SelectedSh == null || Wireless == null) return true;
+            // cleared, but the device's result is still returned.
+            if (SelectedSh == null || Wireless == null) return state;
 
             SelectedSh.State.Processing = false;
             SelectedSh.State.ProcessingDescr = "";
 
-            // True is returned even when TakeSens2 failed; only the success dialog depends on the
-            // result.
-            return true;
+            return state;
         }
         // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// Заменить датчик в ячейке (Ладога-РК(И))
@@ -479,12 +477,12 @@ namespace Fiber.ViewModel
                 new Fiber.View.DialogMessage("Сообщение", "Датчик успешно выключен!").ShowDialog();
             }
 
-            if (SelectedSh == null || Wireless == null) return true;
+            if (SelectedSh == null || Wireless == null) return state;
 
             SelectedSh.State.Processing = false;
             SelectedSh.State.ProcessingDescr = "";
 
-            return true;
+            return state;
         }
         // from ConfiguratorViewModel.PresetsAndMasters.cs
         /// <summary>
@@ -1599,8 +1597,8 @@ namespace Fiber.ViewModel
                 SelectedSh.State.Processing = true;
                 SelectedSh.State.ProcessingDescr = "WAIT";
 
-                // The AstraM path returns a success text whenever ReplaceSensorAstra returns true.
-                // That method returns true on every path that reaches the device command.
+                // The AstraM path returns a success text whenever ReplaceSensorAstra returns true,
+                // which it does when the device command succeeds.
                 if (Wireless.ManufactInd == (int)ModelRaw.WirelessType.AstraM)
                     return await ReplaceSensorAstra(sensor) ? "Датчик переведён на ретранслятор" : "Произошла ошибка";
                 else if ((ModelRaw.WirelessType)Wireless.ManufactInd == ModelRaw.WirelessType.LadogaRK ||

@@ -287,10 +287,11 @@ namespace Fiber.ViewModel
                         {
                             ToUIbacklightSafely();
 
-                            // Looks up the new master by its address. If no match is found, the
-                            // assignments below throw.
+                            // Looks up the new master by its address. If no match is found, none
+                            // is selected and nothing more is set.
                             Wireless.Master.SelectedWrlsMaster = Wireless.Master.WrlsMasterCollection.Where(a => a.TitleInd == Res.vm.Adr.ToString()).FirstOrDefault();
 
+                            if (Wireless.Master.SelectedWrlsMaster == null) return;
                             Wireless.Master.SelectedWrlsMaster.TimeOutIndex = Res.vm.TimeOutControlIndex;
                             Wireless.Master.SelectedWrlsMaster.RestoreTime = Res.vm.RestoreTime;
                         }
@@ -352,6 +353,7 @@ namespace Fiber.ViewModel
                             ToUIbacklightSafely();
                             Wireless.Master.SelectedWrlsMaster = Wireless.Master.WrlsMasterCollection.Where(a => a.TitleInd == Res.vm.Adr.ToString()).FirstOrDefault();
 
+                            if (Wireless.Master.SelectedWrlsMaster == null) return;
                             Wireless.Master.SelectedWrlsMaster.TimeOutIndex = Res.vm.TimeOutControlIndex;
                             Wireless.Master.SelectedWrlsMaster.RestoreTime = Res.vm.RestoreTime;
                         }
